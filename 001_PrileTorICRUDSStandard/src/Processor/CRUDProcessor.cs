@@ -1,0 +1,224 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using PrileTor.ICRUDS.Standard.Controller;
+using PrileTor.ICRUDS.Standard.Model;
+
+namespace PrileTor.ICRUDS.Standard.Processor
+{
+  /// <summary>
+  /// Wraps a controller and mirrors each call and each reply event onto the bound view model; every
+  /// CRUD call and both method calls cast the view model to IViewModel&lt;T&gt; with no null check,
+  /// so a view model is required.
+  /// </summary>
+  public class CRUDProcessor<T> : CRUDController<T> where T : class
+  {
+    public ControllerType ControllerType { get; set; }
+    public delegate void ViewModelDelegate(object viewModel, EventArgs eventArgs);
+    /// <summary>
+    /// Raised after a single object or a list has been stored in the view model, never for Method
+    /// or MethodObject replies.
+    /// </summary>
+    public event ViewModelDelegate? OnViewModel = null;
+    private void ReportViewModel(ObserverObject<T>? viewModel, EventArgs eventArgs)
+    {
+      if (OnViewModel != null)
+      {
+        OnViewModel(viewModel, eventArgs);
+      }
+    }
+    protected CRUDController<T>? m_CRUDController = null;
+    public CRUDController<T>? CRUDController => m_CRUDController;
+    private ObserverObject<T>? m_CRUDViewModel = null;
+    public ObserverObject<T>? CRUDViewModel => m_CRUDViewModel;
+    /// <summary>
+    /// The controller is required here: its events are subscribed at once with no null check.
+    /// </summary>
+    public CRUDProcessor(CRUDController<T>? crudController, ControllerType controllerType, ObserverObject<T>? crudViewModel) 
+      : base()
+    {
+      m_CRUDController = crudController;
+      m_CRUDViewModel = crudViewModel;
+      ControllerType = controllerType;
+      m_CRUDController!.OnMessage += M_CRUDController_OnMessage;
+      m_CRUDController.OnExceptionObject += M_CRUDController_OnExceptionObject;
+      m_CRUDController.OnContentObject += M_CRUDController_OnContentObject;
+      m_CRUDController.OnContentObjectList += M_CRUDController_OnContentObjectList;
+    }
+    public CRUDProcessor(string ipAddress, string port, string serviceName, string serviceTitle, 
+      bool secured, ControllerType controllerType, ObserverObject<T>? crudViewModel)
+      : base()
+    {
+      // Any controller type other than HTTP or TCP leaves the controller null, and the
+      // subscription below then throws.
+      if(controllerType == ControllerType.HTTPController)
+      {
+        m_CRUDController = new HTTPController<T>(ipAddress, port, serviceName, serviceTitle, secured);
+      }
+      else if (controllerType == ControllerType.TCPController)
+      {
+        m_CRUDController = new TCPController<T>(ipAddress, port, serviceName, serviceTitle, secured);
+      }
+      m_CRUDViewModel = crudViewModel;
+      ControllerType = controllerType;
+      m_CRUDController!.OnMessage += M_CRUDController_OnMessage;
+      m_CRUDController.OnExceptionObject += M_CRUDController_OnExceptionObject;
+      m_CRUDController.OnContentObject += M_CRUDController_OnContentObject;
+      m_CRUDController.OnContentObjectList += M_CRUDController_OnContentObjectList;
+    }
+    
+    #region[CRUD]
+    /// <summary>
+    /// Marks the view model busy before delegating; it is reset to not busy only by the content,
+    /// list or exception handlers, so a call that raises none of them leaves it busy.
+    /// </summary>
+    public override T? Create(T contentObject)
+    {
+      ((IViewModel<T>)m_CRUDViewModel!).SetProcessingStatus(true);
+      ((IViewModel<T>)m_CRUDViewModel).SetStatus("creating");
+      ReportMessage(new ActionMessage
+      {
+        Message = "CRUDProcessor creating content object."
+      });
+      return m_CRUDController!.Create(contentObject);
+    }
+    public override T? Read(object id)
+    {
+      ((IViewModel<T>)m_CRUDViewModel!).SetProcessingStatus(true);
+      ((IViewModel<T>)m_CRUDViewModel).SetStatus("reading");
+      ReportMessage(new ActionMessage
+      {
+        Message = string.Format("CRUDProcessor reading content ({0}) object.", id.ToString())
+      });
+      return m_CRUDController!.Read(id);
+    }
+    public override T? Update(T contentObject)
+    {
+      ((IViewModel<T>)m_CRUDViewModel!).SetProcessingStatus(true);
+      ((IViewModel<T>)m_CRUDViewModel).SetStatus("updating");
+      ReportMessage(new ActionMessage
+      {
+        Message = "CRUDProcessor updating content object."
+      });
+      return m_CRUDController!.Update(contentObject);
+    }
+    public override T? Delete(T contentObject)
+    {
+      ((IViewModel<T>)m_CRUDViewModel!).SetProcessingStatus(true);
+      ((IViewModel<T>)m_CRUDViewModel).SetStatus("deleting");
+      ReportMessage(new ActionMessage
+      {
+        Message = "CRUDProcessor deleting content object."
+      });
+      return m_CRUDController!.Delete(contentObject);
+    }
+    public override List<T>? List(SearchInput searchInput)
+    {
+      ((IViewModel<T>)m_CRUDViewModel!).SetProcessingStatus(true);
+      ((IViewModel<T>)m_CRUDViewModel).SetStatus("listing");
+      ReportMessage(new ActionMessage
+      {
+        Message = "CRUDProcessor listing content objects."
+      });
+      return m_CRUDController!.List(searchInput);
+    }
+    public override object Method(string target)
+    {
+      ((IViewModel<T>)m_CRUDViewModel!).SetProcessingStatus(true);
+      ((IViewModel<T>)m_CRUDViewModel).SetStatus("processing");
+      ReportMessage(new ActionMessage
+      {
+        Message = string.Format("CRUDProcessor invoking {0} method.", target)
+      });
+      return m_CRUDController!.Method(target);
+    }
+    public override object MethodObject(object contentObject, string target)
+    {
+      ((IViewModel<T>)m_CRUDViewModel!).SetProcessingStatus(true);
+      ((IViewModel<T>)m_CRUDViewModel).SetStatus("processing");
+      ReportMessage(new ActionMessage
+      {
+        Message = string.Format("CRUDProcessor invoking {0} method.", target)
+      });
+      return m_CRUDController!.MethodObject(contentObject, target);
+    }
+    #endregion
+    #region[EventReporting]
+    private void M_CRUDController_OnMessage(object parameter)
+    {
+      ReportMessage((ActionMessage)parameter);
+    }
+    /// <summary>
+    /// Replies from Method and MethodObject carry raw strings, not T, so they are passed on as they
+    /// are; every other method type is cast to T and stored in the view model.
+    /// </summary>
+    private void M_CRUDController_OnContentObject(object contentObject, MethodEventArgs eventArgs)
+    {
+      ReportMessage(new ActionMessage
+      {
+        Message = "CRUDProcessor found content object."
+      });
+      ((IViewModel<T>)m_CRUDViewModel!).SetProcessingStatus(false);
+      ((IViewModel<T>)m_CRUDViewModel).SetStatus("Ok");
+      // The cast to T below would throw for string replies, which is why the two method types take
+      // this branch.
+      if (eventArgs.MethodType == MethodType.Method 
+        || eventArgs.MethodType == MethodType.MethodObject)
+      {
+        ReportContentObject(contentObject, eventArgs);
+        ReportMessage(new ActionMessage
+        {
+          Message = "CRUDProcessor reported content object."
+        });
+      }
+      else
+      {
+        ((IViewModel<T>)m_CRUDViewModel!).SetObject((T)contentObject);
+        ReportViewModel(m_CRUDViewModel, eventArgs);
+        ReportMessage(new ActionMessage
+        {
+          Message = "CRUDProcessor reported view model."
+        });
+      }
+    }
+    /// <summary>
+    /// Each item is cast to T one by one, so one item of another type throws and the view model
+    /// list is left unchanged.
+    /// </summary>
+    private void M_CRUDController_OnContentObjectList(List<object> contentObjectList, MethodEventArgs eventArgs)
+    {
+      ReportMessage(new ActionMessage
+      {
+        Message = "CRUDProcessor found content objects list."
+      });
+      ((IViewModel<T>)m_CRUDViewModel!).SetProcessingStatus(false);
+      ((IViewModel<T>)m_CRUDViewModel).SetStatus("Ok");
+      var objectsList = new List<T>();
+      foreach (var contentObject in contentObjectList)
+      {
+        objectsList.Add((T)contentObject);
+      }
+      ((IViewModel<T>)m_CRUDViewModel!).SetObjectsList(new ObservableCollection<T>(objectsList));
+      ReportViewModel(m_CRUDViewModel, eventArgs);
+      ReportMessage(new ActionMessage
+      {
+        Message = "CRUDProcessor reported list view model."
+      });
+    }
+    /// <summary>
+    /// Expects the reported object to be a string; the cast in the message throws for any other
+    /// type.
+    /// </summary>
+    private void M_CRUDController_OnExceptionObject(object contentObject, MethodEventArgs eventArgs)
+    {
+      ReportMessage(new ActionMessage
+      {
+        Message = string.Format("CRUDProcessor (Exception) {0}", (string)contentObject)
+      });
+      ((IViewModel<T>)m_CRUDViewModel!).SetProcessingStatus(false);
+      ((IViewModel<T>)m_CRUDViewModel).SetStatus("Error");
+      ((IViewModel<T>)m_CRUDViewModel).SetException(contentObject.ToString()!);
+    }
+    #endregion
+  }
+}

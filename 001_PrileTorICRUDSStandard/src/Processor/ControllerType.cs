@@ -1,0 +1,7 @@
+namespace PrileTor.ICRUDS.Standard.Processor
+{
+    public enum ControllerType
+    {
+        TCPController, HTTPController
+    }
+}
