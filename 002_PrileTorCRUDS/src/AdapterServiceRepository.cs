@@ -175,5 +175,16 @@ namespace PrileTor.CRUDS
 			return GetAdapterList(((ServiceRepository<U>)(object)GetRepository()).MethodSearchList(inputObject, target));
 		}
 
+		/// <summary>
+		/// Método de Chamada de Procedimentos Extraordinários
+		/// </summary>
+		/// <param name="inputObject">Objeto de Intercâmbio</param>
+		/// <param name="target">Alvo da Chamada do Procedimento</param>
+		/// <returns>Retorna um Objeto que pode ser utilizado pelo chamador</returns> 
+		public object MethodSearchObject(SearchInput inputObject, string target)
+		{
+			return GetRepository().MethodSearchObject(inputObject, target);
+		}
+
 	}
 }
