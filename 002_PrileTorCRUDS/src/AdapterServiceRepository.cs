@@ -139,7 +139,7 @@ namespace PrileTor.CRUDS
 		/// <returns>Retorna um Objeto que pode ser utilizado pelo chamador</returns> 
 		public T MethodContent(T contentObject, string target)
 		{
-			return GetAdapterEntity(((ServiceRepository<U>)(object)GetRepository()).MethodContent(GetEFEntity(contentObject), target));
+			return GetAdapterEntity(GetRepository().MethodContent(GetEFEntity(contentObject), target));
 		}
 
 		/// <summary>
@@ -150,7 +150,7 @@ namespace PrileTor.CRUDS
 		/// <returns>Retorna um Objeto que pode ser utilizado pelo chamador</returns> 
 		public List<T> MethodContentList(List<T> contentObjects, string target)
 		{
-			return GetAdapterList(((ServiceRepository<U>)(object)GetRepository()).MethodContentList(GetEFList(contentObjects), target));
+			return GetAdapterList(GetRepository().MethodContentList(GetEFList(contentObjects), target));
 		}
 
 		/// <summary>
@@ -161,7 +161,7 @@ namespace PrileTor.CRUDS
 		/// <returns>Retorna um Objeto que pode ser utilizado pelo chamador</returns> 
 		public T MethodSearch(SearchInput inputObject, string target)
 		{
-			return GetAdapterEntity(((ServiceRepository<U>)(object)GetRepository()).MethodSearch(inputObject, target));
+			return GetAdapterEntity(GetRepository().MethodSearch(inputObject, target));
 		}
 
 		/// <summary>
@@ -172,7 +172,7 @@ namespace PrileTor.CRUDS
 		/// <returns>Retorna um Objeto que pode ser utilizado pelo chamador</returns> 
 		public List<T> MethodSearchList(SearchInput inputObject, string target)
 		{
-			return GetAdapterList(((ServiceRepository<U>)(object)GetRepository()).MethodSearchList(inputObject, target));
+			return GetAdapterList(GetRepository().MethodSearchList(inputObject, target));
 		}
 
 		/// <summary>

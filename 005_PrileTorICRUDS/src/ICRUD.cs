@@ -6,6 +6,7 @@ namespace PrileTor.ICRUDS
     /// ICRUD contains Create, Read, Update, and Delete methods.
     /// </summary>
     /// <typeparam name="T">Content Object Type</typeparam>
+    [System.ServiceModel.ServiceContract]
     public interface ICRUD<T>
     {
         /// <summary>

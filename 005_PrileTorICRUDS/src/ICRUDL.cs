@@ -7,6 +7,7 @@ namespace PrileTor.ICRUDS
     /// ICRUDL contains list method to retrieve list of content objects.
     /// </summary>
     /// <typeparam name="T">Content Object Type</typeparam>
+    [System.ServiceModel.ServiceContract]
     public interface ICRUDL<T> : ICRUD<T>
     {
         /// <summary>

@@ -6,6 +6,7 @@ namespace PrileTor.ICRUDS
     /// ICRUDM contains methods to invoke target methods.
     /// </summary>
     /// <typeparam name="T">Content Object Type</typeparam>
+    [System.ServiceModel.ServiceContract]
     public interface ICRUDM<T> where T : class
     {
         /// <summary>
