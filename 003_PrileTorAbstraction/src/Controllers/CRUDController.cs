@@ -67,7 +67,7 @@ namespace PrileTor.Abstraction.Controllers
                 if (ModelState.IsValid)
                 {
                     contentObject = PreCreate(contentObject);
-                    if (string.IsNullOrEmpty(Request.Headers["W-Target"]))
+                    if (string.IsNullOrEmpty(Request.Headers["W-Target"]) || !m_TargetRedirection)
                     {
                         contentObject=GetRepository().Create(contentObject); 
                     }
@@ -116,7 +116,7 @@ namespace PrileTor.Abstraction.Controllers
             try
             {
                 T contentObject = null;
-                if (string.IsNullOrEmpty(Request.Headers["W-Target"]))
+                if (string.IsNullOrEmpty(Request.Headers["W-Target"]) || !m_TargetRedirection)
                 {
                     contentObject = GetRepository().Read(id);
                 }
@@ -155,7 +155,7 @@ namespace PrileTor.Abstraction.Controllers
                 if (ModelState.IsValid)
                 {
                     contentObject = PreUpdate(contentObject);
-                    if (string.IsNullOrEmpty(Request.Headers["W-Target"]))
+                    if (string.IsNullOrEmpty(Request.Headers["W-Target"]) || !m_TargetRedirection)
                     {
                         contentObject = GetRepository().Update(contentObject);
                     }
@@ -211,7 +211,7 @@ namespace PrileTor.Abstraction.Controllers
                 if (ModelState.IsValid)
                 {
                     contentObject = PreDelete(contentObject);
-                    if (string.IsNullOrEmpty(Request.Headers["W-Target"]))
+                    if (string.IsNullOrEmpty(Request.Headers["W-Target"]) || !m_TargetRedirection)
                     {
                         contentObject = GetRepository().Delete(contentObject);
                     }

@@ -29,7 +29,7 @@ namespace PrileTor.Abstraction.Controllers
             {
                 int total = 0;
                 List<T> lr = null;
-                if (string.IsNullOrEmpty(Request.Headers["W-Target"]))
+                if (string.IsNullOrEmpty(Request.Headers["W-Target"]) || !m_TargetRedirection)
                 {
                     total = (int)GetRepository().MethodObject(new SearchInput(webInput), "ListTotal");
                     lr = PostList(GetRepository().List(new SearchInput(webInput)));
