@@ -6,7 +6,7 @@ namespace PrileTor.ICRUDS {
     /// <summary>
     /// IService
     /// </summary>
-    [ServiceContract(Name = "IService", Namespace = "http://services.example/cruds/")]
+    [ServiceContract(Name = "IService", Namespace = "http://www.sample-vendor.example/cruds/")]
     public interface IServiceAsync<T> where T : class {
         /// <summary>
         /// BeginCreate

@@ -422,10 +422,7 @@ namespace PrileTor.ICRUDS
 			}
 			catch (Exception returnEx)
 			{
-				// Success is reported through ReportObject, but a failure goes through
-				// ReportContentObject and carries no MethodInput, so a listener needs to watch
-				// both.
-				ReportContentObject(null, new MethodEventArgs() { MethodType = MethodType.MethodAsync, Exception = true, ExceptionMessage = returnEx.Message });
+				ReportObject(null, new MethodEventArgs() { MethodType = MethodType.MethodAsync, Exception = true, ExceptionMessage = returnEx.Message });
 			}
 		}
 
@@ -450,8 +447,7 @@ namespace PrileTor.ICRUDS
 			}
 			catch (Exception returnEx)
 			{
-				// As in MethodCallback, success and failure arrive on different report methods.
-				ReportContentObject(null, new MethodEventArgs() { MethodType = MethodType.MethodObjectAsync, Exception = true, ExceptionMessage = returnEx.Message });
+				ReportObject(null, new MethodEventArgs() { MethodType = MethodType.MethodObjectAsync, Exception = true, ExceptionMessage = returnEx.Message });
 			}
 		}
 

@@ -10,7 +10,7 @@ using PrileTor.ICRUDS;
 
 namespace Backend
 {
-    [DataContract]
+    [DataContract(Namespace = "http://items.example/")]
     public class Item
     {
         [DataMember]

@@ -20,7 +20,6 @@ namespace PrileTor.ICRUDS.CRUDS
     /// <summary>
     /// CRUDS response
     /// </summary>
-    [DataContract]
     public class CRUDSResponse
     {
         /// <summary>

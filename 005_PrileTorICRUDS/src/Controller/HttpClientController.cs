@@ -156,11 +156,11 @@ namespace PrileTor.ICRUDS.Controller
 
         private void M_HttpServiceClient_OnHttpExceptionResponse(object source, HttpResponseEventArgument httpResponseEventArgument)
         {
-            // Forwards the raw response text as content with no errors, tagged with the method
-            // type and target of the failed call.
+            // Forwards the failure text as content with no errors, tagged with the method type and
+            // target of the failed call.
             ReportExceptionObject(
                 new CRUDSObjectResponse() { content = httpResponseEventArgument.ResponseContent, errors = null },
-                new MethodEventArgs() { MethodType = httpResponseEventArgument.MethodType, MethodInput = new MethodInput() { Target = httpResponseEventArgument.Target } });
+                new MethodEventArgs() { MethodType = httpResponseEventArgument.MethodType, MethodInput = new MethodInput() { Target = httpResponseEventArgument.Target }, Exception = true, ExceptionMessage = httpResponseEventArgument.ResponseContent });
         }
 
         private void M_HttpServiceClient_OnHttpResponse(object source, HttpResponseEventArgument httpResponseEventArgument)
@@ -248,10 +248,8 @@ namespace PrileTor.ICRUDS.Controller
         /// <returns>Content object</returns>
         public override T Create(T contentObject)
         {
-            // The service reply is parsed as a bare T, not as the response envelope used in the
-            // response handler.
             ReportMessage(new ActionMessage() { MethodType = MethodType.Create, Message = string.Format("HttpClientController creating content object.") });
-            return JsonConvert.DeserializeObject<T>(
+            return GetCRUDSObjectResponse(
                 HttpServiceClient.Create(GetJSONContent(contentObject)));
         }
         /// <summary>
@@ -264,7 +262,7 @@ namespace PrileTor.ICRUDS.Controller
             // id must be a string. The ToString call throws NullReferenceException on null, and
             // the cast below throws InvalidCastException for any other type.
             ReportMessage(new ActionMessage() { MethodType = MethodType.Read, Message = string.Format("HttpClientController reading content ({0}) object.", id.ToString()) });
-            return JsonConvert.DeserializeObject<T>(
+            return GetCRUDSObjectResponse(
                 HttpServiceClient.Read((string)id));
         }
         /// <summary>
@@ -275,7 +273,7 @@ namespace PrileTor.ICRUDS.Controller
         public override T Update(T contentObject)
         {
             ReportMessage(new ActionMessage() { MethodType = MethodType.Update, Message = string.Format("HttpClientController updating content object.") });
-            return JsonConvert.DeserializeObject<T>(
+            return GetCRUDSObjectResponse(
                 HttpServiceClient.Update(GetJSONContent(contentObject)));
         }
         /// <summary>
@@ -286,7 +284,7 @@ namespace PrileTor.ICRUDS.Controller
         public override T Delete(T contentObject)
         {
             ReportMessage(new ActionMessage() { MethodType = MethodType.Delete, Message = string.Format("HttpClientController deleting content object.") });
-            return JsonConvert.DeserializeObject<T>(
+            return GetCRUDSObjectResponse(
                 HttpServiceClient.Delete(GetJSONContent(contentObject)));
         }
         /// <summary>
@@ -313,7 +311,7 @@ namespace PrileTor.ICRUDS.Controller
         {
             ReportMessage(new ActionMessage() { MethodType = MethodType.Method, Message = string.Format("HttpClientController invoking {0} method.", target) });
             HttpResponseMessage responseMessage = HttpServiceClient.HttpClient.PostAsync(new Uri(
-                    string.Format("{0}{1}", ServiceAddress, target)), null).Result;
+                    string.Format("{0}/{1}", ServiceAddress, target)), null).Result;
             // Only status 200 counts as success. Any other code, including other 2xx codes,
             // reports an exception response and then throws HttpRequestException.
             if (responseMessage.StatusCode == System.Net.HttpStatusCode.OK)
@@ -328,7 +326,7 @@ namespace PrileTor.ICRUDS.Controller
                 ReportMessage(new ActionMessage() { MethodType = MethodType.Method, Message = string.Format("HttpClientController invoking {0} method resulted in error.", target) });
                 // The failure is reported through the service client before throwing, so exception
                 // listeners are notified even if the caller catches the exception.
-                HttpServiceClient.ReportHttpExceptionResponse(this, new HttpResponseEventArgument(MethodType.Method, string.Format("Request failed: {0}", responseMessage.StatusCode), null));
+                HttpServiceClient.ReportHttpExceptionResponse(this, new HttpResponseEventArgument(MethodType.Method, string.Format("Request failed: {0}", responseMessage.StatusCode), target));
                 throw new HttpRequestException(string.Format("Request failed: {0}", responseMessage.StatusCode));
             }
         }
@@ -344,19 +342,19 @@ namespace PrileTor.ICRUDS.Controller
             // The content is sent as UTF-8 JSON with content type application/json. The blocking
             // and target rules are the same as in Method.
             HttpResponseMessage responseMessage = HttpServiceClient.HttpClient.PostAsync(new Uri(
-           string.Format("{0}{1}", ServiceAddress, target)), new StringContent(GetJSONContent(contentObject), System.Text.Encoding.UTF8, "application/json")).Result;
+           string.Format("{0}/{1}", ServiceAddress, target)), new StringContent(GetJSONContent(contentObject), System.Text.Encoding.UTF8, "application/json")).Result;
             if (responseMessage.StatusCode == System.Net.HttpStatusCode.OK)
             {
                 ReportMessage(new ActionMessage() { MethodType = MethodType.MethodObject, Message = string.Format("HttpClientController invoking {0} content method Ok.", target) });
                 // The reply text is returned as a string without parsing.
                 string result = responseMessage.Content.ReadAsStringAsync().Result;
-                ReportObject(result, new MethodEventArgs() { MethodType = MethodType.Method, MethodInput = new MethodInput() { Target = target } });
+                ReportObject(result, new MethodEventArgs() { MethodType = MethodType.MethodObject, MethodInput = new MethodInput() { Target = target } });
                 return result;
             }
             else
             {
                 ReportMessage(new ActionMessage() { MethodType = MethodType.MethodObject, Message = string.Format("HttpClientController invoking {0} content method resulted in error.", target) });
-                HttpServiceClient.ReportHttpExceptionResponse(this, new HttpResponseEventArgument(MethodType.MethodObject, string.Format("Request failed: {0}", responseMessage.StatusCode), null));
+                HttpServiceClient.ReportHttpExceptionResponse(this, new HttpResponseEventArgument(MethodType.MethodObject, string.Format("Request failed: {0}", responseMessage.StatusCode), target));
                 throw new HttpRequestException(string.Format("Request failed: {0}", responseMessage.StatusCode));
             }
         }

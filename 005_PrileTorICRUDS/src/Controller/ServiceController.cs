@@ -408,12 +408,13 @@ namespace PrileTor.ICRUDS.Controller
                 // later callers get the same instance.
                 if (this.m_ServiceClient == null)
                 {
-                    // A factory passed to a constructor wins over the address fields and the
-                    // Asynchronous flag; for example, an IService factory with background
-                    // invocation still uses that same factory.
+                    // A factory passed to a constructor wins over the address fields; with
+                    // Asynchronous, an IService factory's endpoint serves the Begin/End client.
                     if (this.m_ChannelFactory != null)
                     {
-                        this.m_ServiceClient = new ServiceClient<T>(this.m_ChannelFactory, this.ServiceTitle);
+                        this.m_ServiceClient = this.Asynchronous
+                            ? new ServiceClient<T>(new ChannelFactory<IServiceAsync<T>>(this.m_ChannelFactory.Endpoint.Binding, this.m_ChannelFactory.Endpoint.Address), this.ServiceTitle)
+                            : new ServiceClient<T>(this.m_ChannelFactory, this.ServiceTitle);
                     }
                     else
                     if (this.m_AsyncChannelFactory != null)
@@ -451,8 +452,7 @@ namespace PrileTor.ICRUDS.Controller
 
         private void M_ServiceClient_OnMessage(object parameter)
         {
-            // Relays plain client messages as an ActionMessage without a MethodType.
-            this.ReportMessage(new ActionMessage { Message = parameter.ToString() });
+            this.ReportMessage((ActionMessage)parameter);
         }
 
         private void M_ServiceClient_OnObject(

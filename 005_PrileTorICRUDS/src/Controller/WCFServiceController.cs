@@ -374,11 +374,12 @@ namespace PrileTor.ICRUDS.Controller {
             // once.
             lock (m_ServiceClientInstantiationLock) {
                 if (m_WCFServiceClient == null) {
-                    // An injected factory takes precedence over the Asynchronous flag. A
-                    // synchronous factory yields a synchronous client even when Asynchronous is
-                    // true.
+                    // An injected factory takes precedence over the address fields. With
+                    // Asynchronous, a synchronous factory's endpoint serves the Begin/End client.
                     if (m_ChannelFactory != null) {
-                        m_WCFServiceClient = new WCFServiceClient<T>(m_ChannelFactory, ServiceTitle);
+                        m_WCFServiceClient = Asynchronous
+                            ? new WCFServiceClient<T>(new ChannelFactory<IWCFServiceAsync<T>>(m_ChannelFactory.Endpoint.Binding, m_ChannelFactory.Endpoint.Address), ServiceTitle)
+                            : new WCFServiceClient<T>(m_ChannelFactory, ServiceTitle);
                     }
                     else if (m_AsyncChannelFactory != null) {
                         m_WCFServiceClient = new WCFServiceClient<T>(m_AsyncChannelFactory, ServiceTitle);
@@ -417,9 +418,7 @@ namespace PrileTor.ICRUDS.Controller {
         /// </summary>
         /// <param name="parameter"></param>
         private void M_ServiceClient_OnMessage(object parameter) {
-            // The message text comes from parameter.ToString(), so a null parameter throws here
-            // instead of producing an empty message.
-            ReportMessage(new ActionMessage() { Message = parameter.ToString() });
+            ReportMessage((ActionMessage)parameter);
         }
         /// <summary>
         /// Service Client Object Received Event Handler

@@ -75,6 +75,11 @@ namespace PrileTor.ICRUDS.Model
         /// </summary>
         public ObserverObject()
         {
+            CreateCommand = new ActionCommand(CreateCommandAction);
+            ReadCommand = new ActionCommand(ReadCommandAction);
+            UpdateCommand = new ActionCommand(UpdateCommandAction);
+            DeleteCommand = new ActionCommand(DeleteCommandAction);
+            ListCommand = new ActionCommand(ListCommandAction);
         }
         /// <summary>
         /// Event for property changing

@@ -198,6 +198,7 @@ namespace PrileTor.ICRUDS.Model
         /// </summary>
         public SearchInput GetSearchInput() 
         { return new SearchInput() { source = Source, key = Key, keyword = Keyword, ascend = Ascend, 
-            descend = Descend, starttime = StartTime, endtime = EndTime, total = Total, size = Size, page = Page, enabled = Enabled }; }
+            descend = Descend, starttime = StartTime, endtime = EndTime, total = Total, size = Size, page = Page, enabled = Enabled,
+            keys = keys, keywords = keywords, options = options, checks = checks, ascends = ascends, descends = descends }; }
     }
 }

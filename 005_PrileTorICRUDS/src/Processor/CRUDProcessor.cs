@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using PrileTor.ICRUDS.CRUDS;
 using PrileTor.ICRUDS.Controller;
 using PrileTor.ICRUDS.Model;
@@ -49,6 +50,7 @@ namespace PrileTor.ICRUDS.Processor
             m_CRUDController.OnMessage += M_CRUDController_OnMessage;
             m_CRUDController.OnExceptionObject += M_CRUDController_OnExceptionObject;
             m_CRUDController.OnError += M_CRUDController_OnError;
+            m_CRUDController.OnObject += M_CRUDController_OnObject;
             m_CRUDController.OnContentObject += M_CRUDController_OnContentObject;
             m_CRUDController.OnContentObjectList += M_CRUDController_OnContentObjectList;
         }
@@ -69,6 +71,7 @@ namespace PrileTor.ICRUDS.Processor
             m_CRUDController.OnMessage += M_CRUDController_OnMessage;
             m_CRUDController.OnExceptionObject += M_CRUDController_OnExceptionObject;
             m_CRUDController.OnError += M_CRUDController_OnError;
+            m_CRUDController.OnObject += M_CRUDController_OnObject;
             m_CRUDController.OnContentObject += M_CRUDController_OnContentObject;
             m_CRUDController.OnContentObjectList += M_CRUDController_OnContentObjectList;
         }
@@ -262,9 +265,7 @@ namespace PrileTor.ICRUDS.Processor
 
         private void M_CRUDController_OnExceptionObject(object contentObject, MethodEventArgs eventArgs)
         {
-            // Assumes the exception payload is a string. Any other type throws
-            // InvalidCastException before the view model is updated.
-            ReportMessage(new ActionMessage() { Message = String.Format("CRUDProcessor reporting exception {0}", (string)contentObject) });
+            ReportMessage(new ActionMessage() { Message = String.Format("CRUDProcessor reporting exception {0}", eventArgs.ExceptionMessage) });
 
             m_CRUDViewModel.SetProcessing(false);
             m_CRUDViewModel.SetStatus("exception");
@@ -285,7 +286,25 @@ namespace PrileTor.ICRUDS.Processor
             }
             ReportViewModel(m_CRUDViewModel, eventArgs);
 
-            ReportMessage(new ActionMessage() { Message = String.Format("CRUDProcessor reporting exception complete.", (string)contentObject) });
+            ReportMessage(new ActionMessage() { Message = "CRUDProcessor reporting exception complete." });
+        }
+
+        /// <summary>
+        /// Results of Method and MethodObject. A CRUDView that processes methods replaces this handler with its own.
+        /// </summary>
+        protected void M_CRUDController_OnObject(object contentObject, MethodEventArgs eventArgs)
+        {
+            ReportMessage(new ActionMessage() { Message = "CRUDProcessor reporting object." });
+
+            m_CRUDViewModel.SetProcessing(false);
+            m_CRUDViewModel.SetStatus("object");
+            if (eventArgs.Exception)
+                m_CRUDViewModel.SetErrors((m_CRUDViewModel.GetErrors() ?? new ErrorObject[0]).Concat(new[] { new ErrorObject() { field = "", defaultMessage = eventArgs.ExceptionMessage } }).ToArray());
+            else
+                m_CRUDViewModel.SetObject(contentObject);
+            ReportViewModel(m_CRUDViewModel, eventArgs);
+
+            ReportMessage(new ActionMessage() { Message = "CRUDProcessor reporting object complete." });
         }
 
         private void M_CRUDController_OnError(object contentObject, MethodEventArgs eventArgs)

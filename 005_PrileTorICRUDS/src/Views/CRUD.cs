@@ -48,10 +48,11 @@ namespace PrileTor.ICRUDS.Views
         public CRUDView(CRUDController<T> crudController, ControllerType controllerType, ObserverObject<T> crudViewModel, bool processMethods = true)
             : base(crudController, controllerType, crudViewModel)
         {
-            // When false, CrudController_OnObject is never hooked up, so Method and MethodObject
-            // results get no parsing and no busy-flag reset from this class.
+            // When false, the processor's own handler takes Method and MethodObject results,
+            // without parsing them by ResponseType.
             if (processMethods)
             {
+                crudController.OnObject -= M_CRUDController_OnObject;
                 crudController.OnObject += CrudController_OnObject;
             }
             // Registers this view with the view model after the base constructor has wired the
@@ -66,6 +67,7 @@ namespace PrileTor.ICRUDS.Views
             {
                 // Uses the controller the base constructor built from the connection settings, so
                 // that constructor must run first.
+                base.m_CRUDController.OnObject -= M_CRUDController_OnObject;
                 base.m_CRUDController.OnObject += CrudController_OnObject;
             }
             crudViewModel.SetCRUDView(this);
