@@ -11,7 +11,7 @@ namespace PrileTor.ICRUDS.Standard
     /// Sends each operation as a blocking HTTP call and reports progress through OnMessage, results
     /// through OnHttpResponse and failures through OnHttpExceptionResponse.
     /// </summary>
-    public class HttpServiceClient : IHttpService, IHttpCRUDL, ICRUD<string>
+    public class HttpServiceClient : IHttpCRUDL, ICRUD<string>
     {
         public delegate void ResponseDelegate(object source, HttpResponseEventArgument httpResponseEventArgument);
 

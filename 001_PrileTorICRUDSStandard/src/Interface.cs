@@ -4,6 +4,7 @@ using System.ServiceModel;
 
 namespace PrileTor.ICRUDS.Standard
 {
+    [ServiceContract]
     public interface ICRUD<T>
     {
         T Read(System.Object id);
@@ -15,11 +16,13 @@ namespace PrileTor.ICRUDS.Standard
         T Delete(T contentObject);
     }
 
+    [ServiceContract]
     public interface ICRUDL<T> : ICRUD<T>
     {
         List<T> List(SearchInput searchInput);
     }
 
+    [ServiceContract]
     public interface ICRUDM<T> where T : class
     {
         object Method(string target);
@@ -105,6 +108,9 @@ namespace PrileTor.ICRUDS.Standard
 
         [OperationContract]
         List<T> MethodSearchList(SearchInput searchInputObject, string target);
+
+        [OperationContract]
+        object MethodSearchObject(SearchInput searchInputObject, string target);
     }
 
     [ServiceContractAttribute(Namespace = "http://contracts.example/cruds/", Name = "IWCFService")]
@@ -129,5 +135,10 @@ namespace PrileTor.ICRUDS.Standard
         IAsyncResult BeginMethodSearchList(SearchInput searchInputObject, string target, AsyncCallback cb, object state);
 
         List<T> EndMethodSearchList(IAsyncResult asyncResult);
+
+        [OperationContract(AsyncPattern = true)]
+        IAsyncResult BeginMethodSearchObject(SearchInput searchInputObject, string target, AsyncCallback cb, object state);
+
+        object EndMethodSearchObject(IAsyncResult asyncResult);
     }
 }

@@ -12,6 +12,8 @@ namespace PrileTor.ICRUDS.Standard
         MethodContent, MethodContentAsync, BeginMethodContent, EndMethodContent, MethodContentCallBack,
         MethodContentList, MethodContentListAsync, BeginMethodContentList, EndMethodContentList, MethodContentListCallBack,
         MethodSearch, MethodSearchAsync, BeginMethodSearch, EndMethodSearch, MethodSearchCallBack,
-        MethodSearchList, MethodSearchListAsync, BeginMethodSearchList, EndMethodSearchList, MethodSearchListCallBack
+        MethodSearchList, MethodSearchListAsync, BeginMethodSearchList, EndMethodSearchList, MethodSearchListCallBack,
+        MethodSearchObject, MethodSearchObjectAsync, BeginMethodSearchObject, EndMethodSearchObject, MethodSearchObjectCallBack,
+        Null, EmptyMethod
     }
 }

@@ -11,6 +11,7 @@ namespace PrileTor.ICRUDS.Standard
     [DataContract]
     [KnownType(typeof(List<SearchField>))]
     [KnownType(typeof(List<string>))]
+    [KnownType(typeof(WebInput))]
     public class SearchInput
     {
         [DataMember]

@@ -9,19 +9,14 @@ namespace PrileTor.ICRUDS.Standard
     /// Wraps a WCF channel: synchronous calls, delegate-based background calls that report through
     /// events, and pass-through Begin/End calls on the async contract.
     /// </summary>
-    public class ServiceClient<T> : IService<T>, ICRUDL<T>, ICRUD<T>, ICRUDM<T>, IServiceAsync<T> where T : class
+    public class ServiceClient<T> : AbstractServiceClient<T>, IService<T>, ICRUDL<T>, ICRUD<T>, ICRUDM<T>, IServiceAsync<T> where T : class
     {
-        public string ServiceEntityMessageTitle { get; set; }
-
         public ChannelFactory<IService<T>> FactoryService { get { return m_FactoryService; } }
         public ChannelFactory<IServiceAsync<T>> FactoryServiceAsync { get { return m_FactoryServiceAsync; } }
 
         private ChannelFactory<IService<T>> m_FactoryService = null;
         private ChannelFactory<IServiceAsync<T>> m_FactoryServiceAsync = null;
 
-        public event ObjectParamDelegate OnMessage = null;
-        public event ContentObjectDelegate OnContentObject = null;
-        public event ContentObjectListDelegate OnContentObjectList = null;
 
         protected IService<T> m_CRUDService = null;
         protected IServiceAsync<T> m_CRUDAsyncService = null;
@@ -136,29 +131,6 @@ namespace PrileTor.ICRUDS.Standard
             }
         }
 
-        //report events
-        public void ReportMessage(ActionMessage actionMessage)
-        {
-            if (OnMessage != null)
-            {
-                OnMessage(actionMessage);
-            }
-        }
-
-        public void ReportContentObject(object contentObject, MethodEventArgs methodEventArgs)
-        {
-            if (OnContentObject != null)
-            {
-                OnContentObject(contentObject, methodEventArgs);
-            }
-        }
-        public void ReportContentObjectList(List<object> contentObjectsList, MethodEventArgs methodEventArgs)
-        {
-            if (OnContentObjectList != null)
-            {
-                OnContentObjectList(contentObjectsList, methodEventArgs);
-            }
-        }
 
 
         //delegates
@@ -296,7 +268,7 @@ namespace PrileTor.ICRUDS.Standard
                 T contentObject = createDelegate.EndInvoke(iResult);
 
                     ReportMessage(new ActionMessage { Message = "Created successfully.", MethodType = MethodType.CreateCallBack });
-                    ReportContentObject(contentObject as object, new MethodEventArgs { MethodType = MethodType.CreateAsync });
+                    ReportContentObject(contentObject, new MethodEventArgs { MethodType = MethodType.CreateAsync });
 
 
             }
@@ -329,7 +301,7 @@ namespace PrileTor.ICRUDS.Standard
                 Object contentObject = searchDelegate.EndInvoke(iResult);
 
                     ReportMessage(new ActionMessage { Message = "Read successfully.", MethodType = MethodType.ReadCallBack });
-                    ReportContentObject(contentObject, new MethodEventArgs { MethodType = MethodType.ReadAsync });
+                    ReportContentObject((T)contentObject, new MethodEventArgs { MethodType = MethodType.ReadAsync });
 
             }
             catch (Exception ex)
@@ -354,7 +326,7 @@ namespace PrileTor.ICRUDS.Standard
                 T contentObject = updateDelegate.EndInvoke(iResult);
 
                     ReportMessage(new ActionMessage { Message = "Updated successfully.", MethodType = MethodType.UpdateCallBack });
-                    ReportContentObject(contentObject as object, new MethodEventArgs { MethodType = MethodType.UpdateAsync });
+                    ReportContentObject(contentObject, new MethodEventArgs { MethodType = MethodType.UpdateAsync });
 
             }
             catch (Exception ex)
@@ -379,7 +351,7 @@ namespace PrileTor.ICRUDS.Standard
                 T contentObject = deleteDelegate.EndInvoke(iResult);
 
                     ReportMessage(new ActionMessage { Message = "Deleted successfully.", MethodType = MethodType.DeleteCallBack });
-                    ReportContentObject(contentObject as object, new MethodEventArgs { MethodType = MethodType.DeleteAsync });
+                    ReportContentObject(contentObject, new MethodEventArgs { MethodType = MethodType.DeleteAsync });
 
             }
             catch (Exception ex)
@@ -406,7 +378,7 @@ namespace PrileTor.ICRUDS.Standard
                     ReportMessage(new ActionMessage { Message = "Listed successfully.", MethodType = MethodType.ListCallBack });
                     // Each item is converted to object for the event, and a null result stays null
                     // instead of becoming an empty list.
-                    ReportContentObjectList(contentObjects == null ? null : contentObjects.ToList<object>(), new MethodEventArgs { MethodType = MethodType.ListAsync });
+                    ReportContentObjectList(contentObjects, new MethodEventArgs { MethodType = MethodType.ListAsync });
 
 
             }
@@ -443,14 +415,14 @@ namespace PrileTor.ICRUDS.Standard
                 Object contentObject = ((methodStateObject.DelegateObject) as CRUDMethodDelegate).EndInvoke(iResult);
 
                     ReportMessage(new ActionMessage { Message = "Completed successfully.", MethodType = MethodType.MethodCallBack });
-                    ReportContentObject(contentObject, new MethodEventArgs { MethodType = MethodType.MethodAsync, MethodInput = methodStateObject.MethodInput });
+                    ReportObject(contentObject, new MethodEventArgs { MethodType = MethodType.MethodAsync, MethodInput = methodStateObject.MethodInput });
 
             }
             catch (Exception ex)
             {
                 // Unlike success, the failure event carries no MethodInput, so subscribers cannot
                 // tell which target failed.
-                ReportContentObject(null, new MethodEventArgs { MethodType = MethodType.MethodAsync,  Exception = true, ExceptionMessage = ex.Message });
+                ReportObject(null, new MethodEventArgs { MethodType = MethodType.MethodAsync,  Exception = true, ExceptionMessage = ex.Message });
 
             }
 
@@ -480,12 +452,12 @@ namespace PrileTor.ICRUDS.Standard
                 Object contentObject = ((methodStateObject.DelegateObject) as CRUDMethodObjectDelegate).EndInvoke(iResult);
 
                     ReportMessage(new ActionMessage { Message = "Completed successfully.", MethodType = MethodType.MethodObjectCallBack });
-                    ReportContentObject(contentObject, new MethodEventArgs { MethodType = MethodType.MethodObjectAsync, MethodInput = methodStateObject.MethodInput });
+                    ReportObject(contentObject, new MethodEventArgs { MethodType = MethodType.MethodObjectAsync, MethodInput = methodStateObject.MethodInput });
 
             }
             catch (Exception ex)
             {
-                ReportContentObject(null, new MethodEventArgs { MethodType = MethodType.MethodObjectAsync,  Exception = true, ExceptionMessage = ex.Message });
+                ReportObject(null, new MethodEventArgs { MethodType = MethodType.MethodObjectAsync,  Exception = true, ExceptionMessage = ex.Message });
 
             }
 

@@ -5,7 +5,7 @@ using System.ServiceModel;
 
 namespace PrileTor.ICRUDS.Standard
 {
-    public partial class WCFServiceClient<T> : IWCFService<T>
+    public partial class WCFServiceClient<T> : AbstractServiceClient<T>, IWCFService<T>
         where T : class
     {
         /// <summary>
@@ -18,11 +18,6 @@ namespace PrileTor.ICRUDS.Standard
         /// next WCFService access builds a fresh one.
         /// </summary>
         protected IWCFService<T> m_WCFService = null;
-        /// <summary>
-        /// Inserted into the progress text of the background calls, e.g. "Creating new {0}...".
-        /// With the default empty title it reads "Creating new ...".
-        /// </summary>
-        public string ServiceEntityMessageTitle { get; set; }
         // CRUD delegates
         public delegate T CRUDContentDelegate(T contentObject);
         // read
@@ -41,6 +36,7 @@ namespace PrileTor.ICRUDS.Standard
         public delegate T CRUDMethodSearchDelegate(SearchInput searchInput, string target);
         // method search list
         public delegate List<T> CRUDMethodSearchListDelegate(SearchInput searchInput, string target);
+        public delegate object CRUDMethodSearchObjectDelegate(SearchInput searchInput, string target);
 
         /// <summary>
         /// Factory for the blocking contract. It is null when the instance was built with the
@@ -86,45 +82,6 @@ namespace PrileTor.ICRUDS.Standard
 
         }
 
-        /// <summary>
-        /// Raises OnMessage only when a listener is attached. With no subscribers the message is
-        /// dropped silently.
-        /// </summary>
-        public void ReportMessage(ActionMessage actionMessage)
-        {
-            if (this.OnMessage != null)
-            {
-                this.OnMessage(actionMessage);
-            }
-        }
-
-        /// <summary>
-        /// Single result channel for every background operation. Listeners tell operations apart by
-        /// methodEventArgs.MethodType and detect failure through its Exception flag.
-        /// </summary>
-        public void ReportContentObject(object contentObject, MethodEventArgs methodEventArgs)
-        {
-            if (this.OnContentObject != null)
-            {
-                this.OnContentObject(contentObject, methodEventArgs);
-            }
-        }
-
-        /// <summary>
-        /// List results are widened to List&lt;object&gt; so one event type serves every T.
-        /// </summary>
-        public void ReportContentObjectList(List<object> contentObjectsList, MethodEventArgs methodEventArgs)
-        {
-            if (this.OnContentObjectList != null)
-            {
-                this.OnContentObjectList(contentObjectsList, methodEventArgs);
-            }
-        }
-
-        // event delegates
-        public event ObjectParamDelegate OnMessage = null;
-        public event ContentObjectDelegate OnContentObject = null;
-        public event ContentObjectListDelegate OnContentObjectList = null;
 
         /// <summary>
         /// Builds a client for the blocking contract only. The background-contract factory stays
@@ -286,7 +243,7 @@ namespace PrileTor.ICRUDS.Standard
             {
                 object resultObject = CrudDelegate.EndInvoke(iResult);
                 this.ReportMessage(new ActionMessage() { Message = "Read successfully.", MethodType = MethodType.ReadCallBack });
-                this.ReportContentObject(resultObject, new MethodEventArgs() { MethodType = MethodType.ReadAsync });
+                this.ReportContentObject((T)resultObject, new MethodEventArgs() { MethodType = MethodType.ReadAsync });
             }
             catch (Exception exc)
             {
@@ -358,7 +315,7 @@ namespace PrileTor.ICRUDS.Standard
                 this.ReportMessage(new ActionMessage() { Message = "Listed successfully.", MethodType = MethodType.ListCallBack });
                 // A null service result is passed on as null instead of an empty list, so
                 // listeners must handle both.
-                this.ReportContentObjectList(resultListObjects == null ? null : resultListObjects.ToList<object>(), methodEventArgs);
+                this.ReportContentObjectList(resultListObjects, methodEventArgs);
             }
             catch (Exception exc)
             {
@@ -392,13 +349,13 @@ namespace PrileTor.ICRUDS.Standard
                 this.ReportMessage(new ActionMessage() { Message = "Completed successfully.", MethodType = MethodType.MethodCallBack });
                 // MethodInput is attached on success so view code can route the result by target
                 // name.
-                this.ReportContentObject(resultObject, new MethodEventArgs { MethodType = MethodType.MethodAsync, MethodInput = stateObject.MethodInput });
+                this.ReportObject(resultObject, new MethodEventArgs { MethodType = MethodType.MethodAsync, MethodInput = stateObject.MethodInput });
             }
             catch (Exception exc)
             {
                 // The failure report carries no MethodInput. Listeners that route by
                 // MethodInput.Target must check the Exception flag first.
-                this.ReportContentObject(null, new MethodEventArgs { MethodType = MethodType.MethodAsync, Exception = true, ExceptionMessage = exc.Message });
+                this.ReportObject(null, new MethodEventArgs { MethodType = MethodType.MethodAsync, Exception = true, ExceptionMessage = exc.Message });
             }
         }
 
@@ -424,11 +381,11 @@ namespace PrileTor.ICRUDS.Standard
                 CRUDMethodObjectDelegate Delegate = (CRUDMethodObjectDelegate)stateObject.DelegateObject;
                 object resultObject = Delegate.EndInvoke(iResult);
                 this.ReportMessage(new ActionMessage() { Message = "Completed successfully.", MethodType = MethodType.MethodObjectCallBack });
-                this.ReportContentObject(resultObject, new MethodEventArgs { MethodType = MethodType.MethodObjectAsync, MethodInput = stateObject.MethodInput });
+                this.ReportObject(resultObject, new MethodEventArgs { MethodType = MethodType.MethodObjectAsync, MethodInput = stateObject.MethodInput });
             }
             catch (Exception exc)
             {
-                this.ReportContentObject(null, new MethodEventArgs { MethodType = MethodType.MethodObjectAsync, Exception = true, ExceptionMessage = exc.Message});
+                this.ReportObject(null, new MethodEventArgs { MethodType = MethodType.MethodObjectAsync, Exception = true, ExceptionMessage = exc.Message});
             }
         }
 
@@ -486,7 +443,7 @@ namespace PrileTor.ICRUDS.Standard
                 this.ReportMessage(new ActionMessage() { Message = "Completed successfully.", MethodType = MethodType.MethodContentListCallBack });
                 // The list is converted without a null check, unlike ListCallback. A null result
                 // throws there and is reported through the catch below as a failure.
-                this.ReportContentObjectList(resultObject.ToList<object>(), new MethodEventArgs { MethodType = MethodType.MethodContentListAsync, MethodInput = stateObject.MethodInput });
+                this.ReportContentObjectList(resultObject, new MethodEventArgs { MethodType = MethodType.MethodContentListAsync, MethodInput = stateObject.MethodInput });
             }
             catch (Exception exc)
             {
@@ -553,7 +510,7 @@ namespace PrileTor.ICRUDS.Standard
                 this.ReportMessage(new ActionMessage() { Message = "Completed successfully.", MethodType = MethodType.MethodSearchListCallBack });
                 // Same unchecked conversion as MethodContentListCallback: a null result becomes a
                 // failure report.
-                this.ReportContentObjectList(resultObject.ToList<object>(), new MethodEventArgs { MethodType = MethodType.MethodSearchListAsync, MethodInput = stateObject.MethodInput });
+                this.ReportContentObjectList(resultObject, new MethodEventArgs { MethodType = MethodType.MethodSearchListAsync, MethodInput = stateObject.MethodInput });
             }
             catch (Exception exc)
             {
@@ -561,6 +518,33 @@ namespace PrileTor.ICRUDS.Standard
             }
         }
 
+        public void MethodSearchObjectAsync(SearchInput searchInputObject, string target)
+        {
+            this.ReportMessage(new ActionMessage() { Message = string.Format("Processing content {0}...", ServiceEntityMessageTitle), MethodType = MethodType.MethodSearchObjectAsync });
+            CRUDMethodSearchObjectDelegate Delegate = new CRUDMethodSearchObjectDelegate(this.MethodSearchObject);
+            MethodStateObject stateObject = new MethodStateObject()
+            {
+                DelegateObject = Delegate,
+                MethodInput = new MethodInput() { Target = target }
+            };
+            Delegate.BeginInvoke(searchInputObject, target, new AsyncCallback(this.MethodSearchObjectCallback), stateObject);
+        }
+
+        public void MethodSearchObjectCallback(IAsyncResult asyncResult)
+        {
+            MethodStateObject stateObject = (MethodStateObject)asyncResult.AsyncState;
+            try
+            {
+                CRUDMethodSearchObjectDelegate Delegate = (CRUDMethodSearchObjectDelegate)stateObject.DelegateObject;
+                object resultObject = Delegate.EndInvoke(asyncResult);
+                this.ReportMessage(new ActionMessage() { Message = "Completed successfully.", MethodType = MethodType.MethodSearchObjectCallBack });
+                this.ReportObject(resultObject, new MethodEventArgs { MethodType = MethodType.MethodSearchObjectAsync, MethodInput = stateObject.MethodInput });
+            }
+            catch (Exception exc)
+            {
+                this.ReportObject(null, new MethodEventArgs { MethodType = MethodType.MethodSearchObjectAsync, Exception = true, ExceptionMessage = exc.Message, MethodInput = stateObject.MethodInput });
+            }
+        }
 
         /// <summary>
         /// WCF Methods
@@ -583,6 +567,10 @@ namespace PrileTor.ICRUDS.Standard
         public List<T> MethodSearchList(SearchInput searchInputObject, string target)
         {
             return WCFService.MethodSearchList(searchInputObject, target);
+        }
+        public object MethodSearchObject(SearchInput searchInputObject, string target)
+        {
+            return WCFService.MethodSearchObject(searchInputObject, target);
         }
 
     

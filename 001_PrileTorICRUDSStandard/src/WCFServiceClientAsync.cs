@@ -195,6 +195,16 @@ namespace PrileTor.ICRUDS.Standard
         {
             return WCFAsyncService.EndMethodSearchList(asyncResult);
         }
+
+        public IAsyncResult BeginMethodSearchObject(SearchInput searchInputObject, string target, AsyncCallback cb, object state)
+        {
+            return WCFAsyncService.BeginMethodSearchObject(searchInputObject, target, cb, state);
+        }
+
+        public object EndMethodSearchObject(IAsyncResult asyncResult)
+        {
+            return WCFAsyncService.EndMethodSearchObject(asyncResult);
+        }
         #endregion
     }
 }

@@ -1,10 +1,10 @@
 namespace PrileTor.ICRUDS.Standard.CRUDS
 {
   /// <summary>
-  /// JSON reply envelope for single-object calls; contents holds the object.
+  /// JSON reply envelope for single-object calls; content holds the object.
   /// </summary>
   public class CRUDSObjectResponse<T> : CRUDSResponse
   {
-    public T? contents { get; set; }
+    public T? content { get; set; }
   }
 }

@@ -10,7 +10,7 @@ namespace PrileTor.ICRUDS.Standard.CRUDS
 
     public class ErrorObject
     {
-        public string Name { get; set; }
-        public string Message { get; set; }
+        public string field { get; set; }
+        public string defaultMessage { get; set; }
     }
 }

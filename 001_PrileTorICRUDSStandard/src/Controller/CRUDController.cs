@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace PrileTor.ICRUDS.Standard.Controller
@@ -5,10 +6,15 @@ namespace PrileTor.ICRUDS.Standard.Controller
     /// <summary>
     /// Abstract base that forwards messages, errors and content to subscribers through events.
     /// </summary>
-    public abstract class CRUDController<T> : CRUDSController<T>, ICRUD<T>, ICRUDL<T>, ICRUDM<T> where T : class
+    public abstract class CRUDController<T> : AbstractController<T>, ICRUD<T>, ICRUDL<T>, ICRUDM<T> where T : class
     {
+        public delegate void ContentObjectDelegate(T contentObject, MethodEventArgs eventArgs);
+        public delegate void ContentObjectListDelegate(List<T> contentObjectList, MethodEventArgs eventArgs);
+        public delegate void ObjectDelegate(object contentObject, MethodEventArgs eventArgs);
         public event ObjectParamDelegate OnMessage = null;
-        public event ContentObjectDelegate OnExceptionObject = null;
+        public event ObjectDelegate OnExceptionObject = null;
+        public event ObjectDelegate OnError = null;
+        public event ObjectDelegate OnObject = null;
 
         public void ReportMessage(ActionMessage actionMessage)
         {
@@ -33,7 +39,17 @@ namespace PrileTor.ICRUDS.Standard.Controller
         public event ContentObjectDelegate OnContentObject = null;
         public event ContentObjectListDelegate OnContentObjectList = null;
 
-        public void ReportContentObject(object contentObject, MethodEventArgs methodEventArgs)
+        public void ReportError(object contentObject, MethodEventArgs methodEventArgs)
+        {
+            OnError?.Invoke(contentObject, methodEventArgs);
+        }
+
+        public void ReportObject(object contentObject, MethodEventArgs methodEventArgs)
+        {
+            OnObject?.Invoke(contentObject, methodEventArgs);
+        }
+
+        public void ReportContentObject(T contentObject, MethodEventArgs methodEventArgs)
         {
             if (OnContentObject != null)
             {
@@ -41,7 +57,7 @@ namespace PrileTor.ICRUDS.Standard.Controller
             }
         }
 
-        public void ReportContentObjectList(List<object> contentObjectsList, MethodEventArgs methodEventArgs)
+        public void ReportContentObjectList(List<T> contentObjectsList, MethodEventArgs methodEventArgs)
         {
             if (OnContentObjectList != null)
             {
@@ -52,5 +68,20 @@ namespace PrileTor.ICRUDS.Standard.Controller
         public CRUDController() : base()
         {
         }
+
+        public virtual T Create(T contentObject)
+        { throw new NotImplementedException(); }
+        public virtual T Read(object id)
+        { throw new NotImplementedException(); }
+        public virtual T Update(T contentObject)
+        { throw new NotImplementedException(); }
+        public virtual T Delete(T contentObject)
+        { throw new NotImplementedException(); }
+        public virtual List<T> List(SearchInput searchInput)
+        { throw new NotImplementedException(); }
+        public virtual object Method(string target)
+        { throw new NotImplementedException(); }
+        public virtual object MethodObject(object contentObject, string target)
+        { throw new NotImplementedException(); }
     }
 }

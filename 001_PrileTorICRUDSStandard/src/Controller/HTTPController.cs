@@ -55,8 +55,10 @@ namespace PrileTor.ICRUDS.Standard.Controller
 
     private void M_HttpServiceClient_OnHttpExceptionResponse(object source, HttpResponseEventArgument httpResponseEventArgument)
     {
-      ReportExceptionObject(source, new MethodEventArgs
+      ReportExceptionObject(httpResponseEventArgument.ResponseContent, new MethodEventArgs
       {
+        Exception = true,
+        ExceptionMessage = httpResponseEventArgument.ResponseContent,
         MethodType = httpResponseEventArgument.MethodType,
         MethodInput = new MethodInput
         { 
@@ -86,7 +88,7 @@ namespace PrileTor.ICRUDS.Standard.Controller
       else if (httpResponseEventArgument.MethodType == MethodType.List)
       {
         // Method types outside these branches raise no content event here.
-        ReportContentObjectList(GetCRUDSListResponse(httpResponseEventArgument.ResponseContent).ToList<object>(), new MethodEventArgs
+        ReportContentObjectList(GetCRUDSListResponse(httpResponseEventArgument.ResponseContent), new MethodEventArgs
         {
           MethodType = httpResponseEventArgument.MethodType,
           MethodInput = new MethodInput
@@ -168,10 +170,10 @@ namespace PrileTor.ICRUDS.Standard.Controller
     /// </summary>
     public T GetCRUDSObjectResponse(string json)
     {
-      // Throws when the envelope itself is null; a missing contents field comes back as null
+      // Throws when the envelope itself is null; a missing content field comes back as null
       // despite the non-nullable return type.
       var crudsObjectResponse = JsonConvert.DeserializeObject<CRUDSObjectResponse<T>>(json);
-      return crudsObjectResponse!.contents!;
+      return crudsObjectResponse!.content!;
     }
     /// <summary>
     /// Yields list of objects from json CRUDS data list representation.
@@ -293,9 +295,8 @@ namespace PrileTor.ICRUDS.Standard.Controller
           Message = string.Format("HTTPController invoking {0} method Ok.", target)
         });
         var responseContent = result.Content.ReadAsStringAsync().Result;
-        // The content event carries the raw string, which CRUDProcessor passes on without casting
-        // to T.
-        ReportContentObject(responseContent, new MethodEventArgs
+        // The object event carries the raw string.
+        ReportObject(responseContent, new MethodEventArgs
         {
           MethodType = MethodType.Method,
           MethodInput = new MethodInput
@@ -342,7 +343,7 @@ namespace PrileTor.ICRUDS.Standard.Controller
           Message = string.Format("HTTPController invoking {0} content method Ok.", target)
         });
         var responseContent = result.Content.ReadAsStringAsync().Result;
-        ReportContentObject(responseContent, new MethodEventArgs
+        ReportObject(responseContent, new MethodEventArgs
         {
           MethodType = MethodType.MethodObject,
           MethodInput = new MethodInput

@@ -307,7 +307,7 @@ namespace PrileTor.ICRUDS.Standard.Controller
 
 				// Listeners get the failure before the throw, so a caller that catches the
 				// exception will find it already reported.
-				HttpServiceClient.ReportHttpExceptionResponse(this, new HttpResponseEventArgument(MethodType.Method, string.Format("Request failed: {0}", _response.StatusCode), target));
+				HttpServiceClient.NotifyHttpExceptionResponse(this, new HttpResponseEventArgument(MethodType.Method, string.Format("Request failed: {0}", _response.StatusCode), target));
 				throw new HttpRequestException(string.Format("Request failed: {0}", _response.StatusCode));
 			}
 		}
@@ -348,16 +348,14 @@ namespace PrileTor.ICRUDS.Standard.Controller
 					ReportMessage(new ActionMessage() { MethodType = MethodType.MethodObject, Message = string.Format("HttpClientController invoking {0} content method Ok.", target) });
 					string _result = _response.Content.ReadAsStringAsync().Result;
 
-					// This report is tagged MethodType.Method although the messages around it use
-					// MethodObject.
-					ReportObject(_result, new MethodEventArgs { MethodType = MethodType.Method, MethodInput = new MethodInput() { Target = target } });
+					ReportObject(_result, new MethodEventArgs { MethodType = MethodType.MethodObject, MethodInput = new MethodInput() { Target = target } });
 					return _result;
 				}
 				else
 				{
 					ReportMessage(new ActionMessage() { MethodType = MethodType.MethodObject, Message = string.Format("HttpClientController invoking {0} content method resulted in error.", target) });
 
-					HttpServiceClient.ReportHttpExceptionResponse(this, new HttpResponseEventArgument(MethodType.MethodObject, string.Format("Request failed: {0}", _response.StatusCode), target));
+					HttpServiceClient.NotifyHttpExceptionResponse(this, new HttpResponseEventArgument(MethodType.MethodObject, string.Format("Request failed: {0}", _response.StatusCode), target));
 					throw new HttpRequestException(string.Format("Request failed: {0}", _response.StatusCode));
 				}
 			}

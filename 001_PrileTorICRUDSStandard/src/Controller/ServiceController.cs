@@ -408,14 +408,11 @@ namespace PrileTor.ICRUDS.Standard.Controller
         #region CRUD CallBacks 
 
         /// <summary>
-        /// Relays client messages as ActionMessage text. A null parameter throws here.
+        /// Relays the client's ActionMessage.
         /// </summary>
         void M_ServiceClient_OnMessage(object parameter)
         {
-            ReportMessage(new ActionMessage()
-            {
-                Message = parameter.ToString()
-            });
+            ReportMessage((ActionMessage)parameter);
         }
 
         void M_ServiceClient_OnObject(object contentObject, MethodEventArgs eventArgs)

@@ -70,11 +70,11 @@ namespace PrileTor.ICRUDS.Standard.Controller
                 {
                     if (Secured)
                     {
-                        m_NetTcpBinding = new NetTcpBinding(SecurityMode.None);
+                        m_NetTcpBinding = new NetTcpBinding(SecurityMode.Transport);
                     }
                     else
                     {
-                        m_NetTcpBinding = new NetTcpBinding(SecurityMode.Transport);
+                        m_NetTcpBinding = new NetTcpBinding(SecurityMode.None);
                     }
                 }
                 return m_NetTcpBinding;
@@ -111,34 +111,32 @@ namespace PrileTor.ICRUDS.Standard.Controller
         {
             if (m_ServiceClient == null)
             {
-                if (this.Asynchronous)
-                {
-                    ChannelFactory<IServiceAsync<T>> channelFactory = new ChannelFactory<IServiceAsync<T>>(this.GetTcpBinding, this.GetEndpointAddress);
-                    m_ServiceClient = new ServiceClient<T>(channelFactory, this.ServiceTitle);
-                }
-                else
-                {
-                    ChannelFactory<IService<T>> channelFactory = new ChannelFactory<IService<T>>(this.GetTcpBinding, this.GetEndpointAddress);
-                    m_ServiceClient = new ServiceClient<T>(channelFactory, this.ServiceTitle);
-                }
+                ChannelFactory<IService<T>> channelFactory = new ChannelFactory<IService<T>>(this.GetTcpBinding, this.GetEndpointAddress);
+                m_ServiceClient = new ServiceClient<T>(channelFactory, this.ServiceTitle);
                 m_ServiceClient.OnMessage += new ObjectParamDelegate(M_ServiceClient_OnMessage);
-                m_ServiceClient.OnContentObject += new ContentObjectDelegate(M_ServiceClient_OnContentObject);
-                m_ServiceClient.OnContentObjectList += new ContentObjectListDelegate(M_ServiceClient_OnContentObjectList);
+                m_ServiceClient.OnObject += M_ServiceClient_OnObject;
+                m_ServiceClient.OnContentObject += M_ServiceClient_OnContentObject;
+                m_ServiceClient.OnContentObjectList += M_ServiceClient_OnContentObjectList;
             }
             return m_ServiceClient;
         }
 
         private void M_ServiceClient_OnMessage(object parameter)
         {
-            this.ReportMessage(new ActionMessage() { Message = parameter.ToString() });
+            this.ReportMessage((ActionMessage)parameter);
         }
 
-        private void M_ServiceClient_OnContentObjectList(System.Collections.Generic.List<object> contentObjectList, MethodEventArgs eventArgs)
+        private void M_ServiceClient_OnObject(object contentObject, MethodEventArgs eventArgs)
+        {
+            this.ReportObject(contentObject, eventArgs);
+        }
+
+        private void M_ServiceClient_OnContentObjectList(System.Collections.Generic.List<T> contentObjectList, MethodEventArgs eventArgs)
         {
             this.ReportContentObjectList(contentObjectList, eventArgs);
         }
 
-        private void M_ServiceClient_OnContentObject(object contentObject, MethodEventArgs eventArgs)
+        private void M_ServiceClient_OnContentObject(T contentObject, MethodEventArgs eventArgs)
         {
             this.ReportContentObject(contentObject, eventArgs);
         }

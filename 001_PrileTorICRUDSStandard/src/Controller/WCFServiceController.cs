@@ -363,12 +363,11 @@ namespace PrileTor.ICRUDS.Standard.Controller
         }
         #region MESSAGE REPORT
         /// <summary>
-        /// Relays client progress text as an ActionMessage. The parameter must not be null, because
-        /// ToString is called on it.
+        /// Relays the client's ActionMessage.
         /// </summary>
         private void M_ServiceClient_OnMessage(object parameter)
         {
-            ReportMessage(new ActionMessage { Message = parameter.ToString() });
+            ReportMessage((ActionMessage)parameter);
         }
         #endregion
 

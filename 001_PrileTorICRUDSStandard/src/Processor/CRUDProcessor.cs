@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using PrileTor.ICRUDS.Standard.Controller;
 using PrileTor.ICRUDS.Standard.Model;
 
@@ -44,6 +45,8 @@ namespace PrileTor.ICRUDS.Standard.Processor
       m_CRUDController.OnExceptionObject += M_CRUDController_OnExceptionObject;
       m_CRUDController.OnContentObject += M_CRUDController_OnContentObject;
       m_CRUDController.OnContentObjectList += M_CRUDController_OnContentObjectList;
+      m_CRUDController.OnObject += M_CRUDController_OnObject;
+      m_CRUDController.OnError += M_CRUDController_OnError;
     }
     public CRUDProcessor(string ipAddress, string port, string serviceName, string serviceTitle, 
       bool secured, ControllerType controllerType, ObserverObject<T>? crudViewModel)
@@ -65,6 +68,8 @@ namespace PrileTor.ICRUDS.Standard.Processor
       m_CRUDController.OnExceptionObject += M_CRUDController_OnExceptionObject;
       m_CRUDController.OnContentObject += M_CRUDController_OnContentObject;
       m_CRUDController.OnContentObjectList += M_CRUDController_OnContentObjectList;
+      m_CRUDController.OnObject += M_CRUDController_OnObject;
+      m_CRUDController.OnError += M_CRUDController_OnError;
     }
     
     #region[CRUD]
@@ -152,53 +157,73 @@ namespace PrileTor.ICRUDS.Standard.Processor
     /// Replies from Method and MethodObject carry raw strings, not T, so they are passed on as they
     /// are; every other method type is cast to T and stored in the view model.
     /// </summary>
-    private void M_CRUDController_OnContentObject(object contentObject, MethodEventArgs eventArgs)
+    private void M_CRUDController_OnContentObject(T contentObject, MethodEventArgs eventArgs)
     {
       ReportMessage(new ActionMessage
       {
         Message = "CRUDProcessor found content object."
       });
       ((IViewModel<T>)m_CRUDViewModel!).SetProcessingStatus(false);
+      if (ReportedFailure(eventArgs))
+      {
+        return;
+      }
       ((IViewModel<T>)m_CRUDViewModel).SetStatus("Ok");
-      // The cast to T below would throw for string replies, which is why the two method types take
-      // this branch.
-      if (eventArgs.MethodType == MethodType.Method 
-        || eventArgs.MethodType == MethodType.MethodObject)
+      ((IViewModel<T>)m_CRUDViewModel!).SetObject(contentObject);
+      ReportViewModel(m_CRUDViewModel, eventArgs);
+      ReportMessage(new ActionMessage
       {
-        ReportContentObject(contentObject, eventArgs);
-        ReportMessage(new ActionMessage
-        {
-          Message = "CRUDProcessor reported content object."
-        });
-      }
-      else
-      {
-        ((IViewModel<T>)m_CRUDViewModel!).SetObject((T)contentObject);
-        ReportViewModel(m_CRUDViewModel, eventArgs);
-        ReportMessage(new ActionMessage
-        {
-          Message = "CRUDProcessor reported view model."
-        });
-      }
+        Message = "CRUDProcessor reported view model."
+      });
     }
     /// <summary>
-    /// Each item is cast to T one by one, so one item of another type throws and the view model
-    /// list is left unchanged.
+    /// Results of Method and MethodObject, passed on as they came.
     /// </summary>
-    private void M_CRUDController_OnContentObjectList(List<object> contentObjectList, MethodEventArgs eventArgs)
+    private void M_CRUDController_OnObject(object contentObject, MethodEventArgs eventArgs)
+    {
+      ((IViewModel<T>)m_CRUDViewModel!).SetProcessingStatus(false);
+      if (ReportedFailure(eventArgs))
+      {
+        return;
+      }
+      ((IViewModel<T>)m_CRUDViewModel).SetStatus("Ok");
+      ReportObject(contentObject, eventArgs);
+      ReportMessage(new ActionMessage
+      {
+        Message = "CRUDProcessor reported content object."
+      });
+    }
+    /// <summary>
+    /// Shows a failed call's message in the view model.
+    /// </summary>
+    private bool ReportedFailure(MethodEventArgs eventArgs)
+    {
+      if (eventArgs.Exception)
+      {
+        M_CRUDController_OnExceptionObject(null, eventArgs);
+      }
+      return eventArgs.Exception;
+    }
+    /// <summary>
+    /// Validation errors of the reply: their messages become the view model's exception text.
+    /// </summary>
+    private void M_CRUDController_OnError(object contentObject, MethodEventArgs eventArgs)
+    {
+      M_CRUDController_OnExceptionObject(string.Join("; ", ((CRUDS.ErrorObject[])contentObject).Select(error => error.field + ": " + error.defaultMessage)), eventArgs);
+    }
+    private void M_CRUDController_OnContentObjectList(List<T> contentObjectList, MethodEventArgs eventArgs)
     {
       ReportMessage(new ActionMessage
       {
         Message = "CRUDProcessor found content objects list."
       });
       ((IViewModel<T>)m_CRUDViewModel!).SetProcessingStatus(false);
-      ((IViewModel<T>)m_CRUDViewModel).SetStatus("Ok");
-      var objectsList = new List<T>();
-      foreach (var contentObject in contentObjectList)
+      if (ReportedFailure(eventArgs))
       {
-        objectsList.Add((T)contentObject);
+        return;
       }
-      ((IViewModel<T>)m_CRUDViewModel!).SetObjectsList(new ObservableCollection<T>(objectsList));
+      ((IViewModel<T>)m_CRUDViewModel).SetStatus("Ok");
+      ((IViewModel<T>)m_CRUDViewModel!).SetObjectsList(new ObservableCollection<T>(contentObjectList));
       ReportViewModel(m_CRUDViewModel, eventArgs);
       ReportMessage(new ActionMessage
       {
@@ -209,15 +234,17 @@ namespace PrileTor.ICRUDS.Standard.Processor
     /// Expects the reported object to be a string; the cast in the message throws for any other
     /// type.
     /// </summary>
-    private void M_CRUDController_OnExceptionObject(object contentObject, MethodEventArgs eventArgs)
+    private void M_CRUDController_OnExceptionObject(object? contentObject, MethodEventArgs eventArgs)
     {
+      string exception = eventArgs.ExceptionMessage ?? contentObject?.ToString() ?? string.Empty;
       ReportMessage(new ActionMessage
       {
-        Message = string.Format("CRUDProcessor (Exception) {0}", (string)contentObject)
+        Message = string.Format("CRUDProcessor (Exception) {0}", exception)
       });
       ((IViewModel<T>)m_CRUDViewModel!).SetProcessingStatus(false);
       ((IViewModel<T>)m_CRUDViewModel).SetStatus("Error");
-      ((IViewModel<T>)m_CRUDViewModel).SetException(contentObject.ToString()!);
+      ((IViewModel<T>)m_CRUDViewModel).SetException(exception);
+      ReportViewModel(m_CRUDViewModel, eventArgs);
     }
     #endregion
   }

@@ -2,6 +2,6 @@ namespace PrileTor.ICRUDS.Standard.Processor
 {
     public enum ControllerType
     {
-        TCPController, HTTPController
+        TCPController, HTTPController, ServiceController, WCFServiceController, HttpClientController
     }
 }

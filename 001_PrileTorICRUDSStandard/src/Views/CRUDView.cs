@@ -31,7 +31,7 @@ namespace PrileTor.ICRUDS.Standard.Views
         {
             if (processMethods)
             {
-                crudController.OnContentObject += new ContentObjectDelegate(CrudController_OnContentObject);
+                crudController.OnObject += CrudController_OnContentObject;
             }
         }
 
@@ -40,7 +40,7 @@ namespace PrileTor.ICRUDS.Standard.Views
         {
             if (processMethods)
             {
-                this.m_CRUDController.OnContentObject += new ContentObjectDelegate(CrudController_OnContentObject);
+                this.m_CRUDController.OnObject += CrudController_OnContentObject;
             }
         }
 

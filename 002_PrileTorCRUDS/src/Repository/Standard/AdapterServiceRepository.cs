@@ -148,7 +148,7 @@ namespace PrileTor.CRUDS.Repository.Standard
 		/// <returns>Retorna um Objeto que pode ser utilizado pelo chamador</returns> 
 		public List<T> MethodContentList(List<T> contentObjects, string target)
 		{
-			return GetAdapterList(((ServiceRepository<U>)(object)GetRepository()).MethodContentList(GetEFList(contentObjects), target));
+			return GetAdapterList(GetRepository().MethodContentList(GetEFList(contentObjects), target));
 		}
 
 		/// <summary>
@@ -159,7 +159,7 @@ namespace PrileTor.CRUDS.Repository.Standard
 		/// <returns>Retorna um Objeto que pode ser utilizado pelo chamador</returns> 
 		public T MethodSearch(SearchInput inputObject, string target)
 		{
-			return GetAdapterEntity(((ServiceRepository<U>)(object)GetRepository()).MethodSearch(inputObject, target));
+			return GetAdapterEntity(GetRepository().MethodSearch(inputObject, target));
 		}
 
 		/// <summary>
@@ -170,7 +170,18 @@ namespace PrileTor.CRUDS.Repository.Standard
 		/// <returns>Retorna um Objeto que pode ser utilizado pelo chamador</returns> 
 		public List<T> MethodSearchList(SearchInput inputObject, string target)
 		{
-			return GetAdapterList(((ServiceRepository<U>)(object)GetRepository()).MethodSearchList(inputObject, target));
+			return GetAdapterList(GetRepository().MethodSearchList(inputObject, target));
+		}
+
+		/// <summary>
+		/// Método de Chamada de Procedimentos Extraordinários
+		/// </summary>
+		/// <param name="inputObject">Parâmetro: Objeto de Pesquisa</param>
+		/// <param name="target">Alvo da Chamada do Procedimento</param>
+		/// <returns>Retorna um Objeto que pode ser utilizado pelo chamador</returns> 
+		public object MethodSearchObject(SearchInput inputObject, string target)
+		{
+			return GetRepository().MethodSearchObject(inputObject, target);
 		}
 
 	}

@@ -377,6 +377,11 @@ namespace PrileTor.CRUDS.Repository.Standard
 			return ReflectionMethodSearchList(inputObject, new MethodInput() { Target = target });
 		}
 
+		public object MethodSearchObject(SearchInput inputObject, string target)
+		{
+			return ReflectionMethod(inputObject, new MethodInput() { Target = target });
+		}
+
 		public object ReflectionMethod(MethodInput methodInput)
 		{
 			MethodInfo info = GetType().GetMethod(methodInput.Target);
