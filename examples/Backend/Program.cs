@@ -52,36 +52,62 @@ namespace Backend
         }
     }
 
+    /// <summary>
+    /// The same items served through part 001's contracts (002 Repository/Standard).
+    /// </summary>
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
+    public class StandardItemService : PrileTor.CRUDS.Repository.Standard.ServiceRepository<Item>
+    {
+        public StandardItemService() : base(new MemoryDbContext(typeof(Item)))
+        {
+        }
+
+        protected override object GetTypedKey(object key)
+        {
+            return Convert.ToInt32(key);
+        }
+
+        public int Count()
+        {
+            return entitySet.Count();
+        }
+    }
+
     public class BackendServer : Server
     {
         private readonly string bindingType;
         private readonly string port;
+        private readonly string standardPort;
 
-        public BackendServer(string bindingType, string port)
+        /// <param name="standardPort">Port of the Standard service; by default the same port (net.tcp under Mono needs its own).</param>
+        public BackendServer(string bindingType, string port, string standardPort = null)
         {
             this.bindingType = bindingType;
             this.port = port;
+            this.standardPort = standardPort ?? port;
         }
 
         public override void StartServices()
         {
             StartService("Items", typeof(IWCFService<Item>), typeof(ItemService), new ItemService(), bindingType, "127.0.0.1", port, "items");
+            StartService("StandardItems", typeof(PrileTor.ICRUDS.Standard.IWCFService<Item>), typeof(StandardItemService), new StandardItemService(), bindingType, "127.0.0.1", standardPort, "standard/items");
         }
 
         public override void StopServices()
         {
             StopService("Items");
+            StopService("StandardItems");
         }
     }
 
     public static class Program
     {
         /// <summary>
-        /// Arguments: binding type (default http.basic) and port (default 8733).
+        /// Arguments: binding type (default http.basic), port (default 8733) and the Standard service's port (default the same).
         /// </summary>
         public static void Main(string[] args)
         {
-            var server = new BackendServer(args.Length > 0 ? args[0] : "http.basic", args.Length > 1 ? args[1] : "8733");
+            var server = new BackendServer(args.Length > 0 ? args[0] : "http.basic", args.Length > 1 ? args[1] : "8733", args.Length > 2 ? args[2] : null);
             server.OnMessageReporting += Console.WriteLine;
             server.StartServices();
             Console.ReadLine();

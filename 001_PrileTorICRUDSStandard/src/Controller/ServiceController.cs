@@ -197,11 +197,13 @@ namespace PrileTor.ICRUDS.Standard.Controller
             {
                 if (m_ServiceClient == null)
                 {
-                    // A supplied factory is used as given. The address fields derived from it are
-                    // then only informational.
+                    // A supplied factory is used as given, its endpoint serving the Begin/End client
+                    // when Asynchronous. The address fields derived from it are then only informational.
                     if (m_ChannelFactory != null)
                     {
-                        m_ServiceClient = new ServiceClient<T>(m_ChannelFactory, ServiceTitle);
+                        m_ServiceClient = Asynchronous
+                            ? new ServiceClient<T>(new ChannelFactory<IServiceAsync<T>>(m_ChannelFactory.Endpoint.Binding, m_ChannelFactory.Endpoint.Address), ServiceTitle)
+                            : new ServiceClient<T>(m_ChannelFactory, ServiceTitle);
                     }
                     else if (m_AsyncChannelFactory != null)
                     {

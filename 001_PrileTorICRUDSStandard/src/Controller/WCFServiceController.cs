@@ -325,11 +325,13 @@ namespace PrileTor.ICRUDS.Standard.Controller
 
                 if (m_WCFServiceClient == null)
                 {
-                    // A supplied factory takes priority. Only without one is a factory built from
-                    // GetBinding and the cached endpoint.
+                    // A supplied factory takes priority, its endpoint serving the Begin/End client when
+                    // Asynchronous. Only without one is a factory built from GetBinding and the cached endpoint.
                     if (m_ChannelFactory != null)
                     {
-                        m_WCFServiceClient = new WCFServiceClient<T>(m_ChannelFactory, ServiceTitle);
+                        m_WCFServiceClient = Asynchronous
+                            ? new WCFServiceClient<T>(new ChannelFactory<IWCFServiceAsync<T>>(m_ChannelFactory.Endpoint.Binding, m_ChannelFactory.Endpoint.Address), ServiceTitle)
+                            : new WCFServiceClient<T>(m_ChannelFactory, ServiceTitle);
                     }
                     else if (m_AsyncChannelFactory != null)
                     {
