@@ -28,7 +28,7 @@ namespace PrileTor.ICRUDS.Standard.Controller
 
         private string ServiceBaseAddress
         {
-            get { return string.Format("net.tcp://{0}:{1}/{2}/", m_IPAddress, m_Port, m_ServiceName); }
+            get { return string.Format("net.tcp://{0}:{1}/{2}", m_IPAddress, m_Port, m_ServiceName); }
         }
 
         public string IPAddress
@@ -70,11 +70,11 @@ namespace PrileTor.ICRUDS.Standard.Controller
                 {
                     if (Secured)
                     {
-                        m_NetTcpBinding = new NetTcpBinding(SecurityMode.Transport);
+                        m_NetTcpBinding = new NetTcpBinding(SecurityMode.Transport) { TransferMode = TransferMode.Streamed };
                     }
                     else
                     {
-                        m_NetTcpBinding = new NetTcpBinding(SecurityMode.None);
+                        m_NetTcpBinding = new NetTcpBinding(SecurityMode.None) { TransferMode = TransferMode.Streamed };
                     }
                 }
                 return m_NetTcpBinding;

@@ -137,7 +137,7 @@ namespace PrileTor.CRUDS.Repository.Standard
 		/// <returns>Retorna um Objeto que pode ser utilizado pelo chamador</returns> 
 		public T MethodContent(T contentObject, string target)
 		{
-			return GetAdapterEntity(((ServiceRepository<U>) (object)GetRepository()).MethodContent(GetEFEntity(contentObject), target));
+			return GetAdapterEntity(GetRepository().MethodContent(GetEFEntity(contentObject), target));
 		}
 
 		/// <summary>
