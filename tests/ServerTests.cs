@@ -27,7 +27,7 @@ namespace PrileTor.Tests
             var client = new WCFServiceClient<Item>(factory);
             try
             {
-                Assert.Equal(new[] { "http://127.0.0.1:" + port + "items PUBLISHING", "ITEMS PUBLISHING OK" }, messages);
+                Assert.Equal(new[] { "http://127.0.0.1:" + port + "items PUBLISHING", "ITEMS PUBLISHING OK", "http://127.0.0.1:" + port + "standard/items PUBLISHING", "STANDARDITEMS PUBLISHING OK" }, messages);
                 var created = client.Create(new Item { Name = "first" });
                 client.Create(new Item { Name = "second" });
                 Assert.Equal(1, created.Id);
@@ -50,7 +50,7 @@ namespace PrileTor.Tests
                 client.Disconnect();
                 server.StopServices();
             }
-            Assert.Equal(new[] { "ITEMS CLOSING", "ITEMS CLOSING OK" }, messages.Skip(2));
+            Assert.Equal(new[] { "ITEMS CLOSING", "ITEMS CLOSING OK", "STANDARDITEMS CLOSING", "STANDARDITEMS CLOSING OK" }, messages.Skip(4));
         }
 
         [Fact]
@@ -77,8 +77,8 @@ namespace PrileTor.Tests
             var server = Start("http.basic", Loopback.FreePort(), messages);
             server.StartServices();
             server.StopServices();
-            Assert.Equal("ITEMS ALREADY PUBLISHED", messages[3]);
-            Assert.Equal("ITEMS CLOSING OK", messages.Last());
+            Assert.Equal("ITEMS ALREADY PUBLISHED", messages[5]);
+            Assert.Equal("STANDARDITEMS CLOSING OK", messages.Last());
         }
 
         [Fact]
@@ -88,11 +88,11 @@ namespace PrileTor.Tests
             var server = new BackendServer("http.basic", Loopback.FreePort());
             server.OnMessageReporting += messages.Add;
             server.StopServices();
-            Assert.Equal(new[] { "ITEMS CLOSING" }, messages);
+            Assert.Equal(new[] { "ITEMS CLOSING", "STANDARDITEMS CLOSING" }, messages);
             server.StartServices();
             server.StopServices();
             server.StopServices();
-            Assert.Equal(new[] { "ITEMS CLOSING", "ITEMS ALREADY CLOSED" }, messages.Skip(messages.Count - 2));
+            Assert.Equal(new[] { "ITEMS CLOSING", "ITEMS ALREADY CLOSED", "STANDARDITEMS CLOSING", "STANDARDITEMS ALREADY CLOSED" }, messages.Skip(messages.Count - 4));
         }
 
         [Theory]
