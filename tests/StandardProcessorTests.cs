@@ -35,9 +35,11 @@ namespace PrileTor.Tests
 
         private CRUDController<Item> Controller(ControllerType type)
         {
-            return type == ControllerType.HTTPController
-                ? (CRUDController<Item>)new HTTPController<Item>(site.Host, site.Port.ToString(), "items", serviceTitle: "Item", secured: false)
-                : new WCFServiceController<Item>("http", "127.0.0.1", wcfPort, "standard/items", "Item", false, true);
+            if (type == ControllerType.HTTPController)
+                return new HTTPController<Item>(site.Host, site.Port.ToString(), "items", serviceTitle: "Item", secured: false);
+            if (type == ControllerType.ServiceController)
+                return new ServiceController<Item>("http", "127.0.0.1", wcfPort, "standard/items", "Item", false, false, true);
+            return new WCFServiceController<Item>("http", "127.0.0.1", wcfPort, "standard/items", "Item", false, true);
         }
 
         /// <summary>
@@ -64,6 +66,7 @@ namespace PrileTor.Tests
 
         [Theory]
         [InlineData(ControllerType.WCFServiceController)]
+        [InlineData(ControllerType.ServiceController)]
         [InlineData(ControllerType.HTTPController)]
         public void TheViewModelFollowsEachCallItsResultAndItsFailure(ControllerType type)
         {
