@@ -36,59 +36,25 @@ namespace PrileTor.Tests
             return new ChannelFactory<C>(new BasicHttpBinding(), address);
         }
 
-        /// <summary>
-        /// Collects what a client or controller reports and waits for the event that ends a call.
-        /// </summary>
-        private class Events
+        private static Events Of(AbstractServiceClient<Item> client)
         {
-            public readonly List<string> Seen = new List<string>();
-            public readonly List<MethodType> Messages = new List<MethodType>();
-            public object Result;
-            public MethodEventArgs Args;
-            private readonly ManualResetEventSlim done = new ManualResetEventSlim();
+            var events = new Events();
+            client.OnMessage += events.Message;
+            client.OnObject += (o, a) => events.Done("OnObject", o, a);
+            client.OnContentObject += (o, a) => events.Done("OnContentObject", o, a);
+            client.OnContentObjectList += (o, a) => events.Done("OnContentObjectList", o, a);
+            return events;
+        }
 
-            public void Done(string name, object result, MethodEventArgs args)
-            {
-                lock (Seen)
-                    Seen.Add(name);
-                Result = result;
-                Args = args;
-                done.Set();
-            }
-
-            public void Message(object message)
-            {
-                lock (Messages)
-                    Messages.Add(((ActionMessage)message).MethodType);
-            }
-
-            public Events Wait()
-            {
-                Assert.True(done.Wait(TimeSpan.FromSeconds(20)), "no result event");
-                done.Reset();
-                return this;
-            }
-
-            public static Events Of(AbstractServiceClient<Item> client)
-            {
-                var events = new Events();
-                client.OnMessage += events.Message;
-                client.OnObject += (o, a) => events.Done("OnObject", o, a);
-                client.OnContentObject += (o, a) => events.Done("OnContentObject", o, a);
-                client.OnContentObjectList += (o, a) => events.Done("OnContentObjectList", o, a);
-                return events;
-            }
-
-            public static Events Of(CRUDController<Item> controller)
-            {
-                var events = new Events();
-                controller.OnMessage += events.Message;
-                controller.OnObject += (o, a) => events.Done("OnObject", o, a);
-                controller.OnExceptionObject += (o, a) => events.Done("OnExceptionObject", o, a);
-                controller.OnContentObject += (o, a) => events.Done("OnContentObject", o, a);
-                controller.OnContentObjectList += (o, a) => events.Done("OnContentObjectList", o, a);
-                return events;
-            }
+        private static Events Of(CRUDController<Item> controller)
+        {
+            var events = new Events();
+            controller.OnMessage += events.Message;
+            controller.OnObject += (o, a) => events.Done("OnObject", o, a);
+            controller.OnExceptionObject += (o, a) => events.Done("OnExceptionObject", o, a);
+            controller.OnContentObject += (o, a) => events.Done("OnContentObject", o, a);
+            controller.OnContentObjectList += (o, a) => events.Done("OnContentObjectList", o, a);
+            return events;
         }
 
         [Fact]
@@ -98,10 +64,10 @@ namespace PrileTor.Tests
             int id = client.Create(new Item { Name = "standard" }).Id;
             Assert.Equal("standard", client.Read(id).Name);
             Assert.Equal(1, client.MethodSearchObject(new SearchInput(), "ListTotal"));
-            var events = Events.Of(client);
+            var events = Of(client);
             client.UpdateAsync(new Item { Id = id, Name = "background" });
             Assert.Equal("background", ((Item)events.Wait().Result).Name);
-            Assert.Equal(new[] { MethodType.UpdateAsync, MethodType.UpdateCallBack }, events.Messages.ToArray());
+            Assert.Equal(new[] { MethodType.UpdateAsync, MethodType.UpdateCallBack }, events.Messages.Cast<MethodType>().ToArray());
             client.ListAsync(new SearchInput());
             Assert.Equal(id, ((List<Item>)events.Wait().Result).Single().Id);
             client.MethodAsync("Count");
@@ -131,10 +97,10 @@ namespace PrileTor.Tests
             };
             for (int i = 0; i < controllers.Length; i++)
             {
-                var events = Events.Of(controllers[i]);
+                var events = Of(controllers[i]);
                 controllers[i].Create(new Item { Name = "mode " + i });
                 Assert.Equal("mode " + i, ((Item)events.Wait().Result).Name);
-                Assert.NotEqual(default(MethodType), events.Messages.First());
+                Assert.NotEqual(default(MethodType), events.Messages.Cast<MethodType>().First());
                 controllers[i].Method("Count");
                 Assert.Equal(i + 1, events.Wait().Result);
                 controllers[i].Read("not a number");
@@ -142,7 +108,7 @@ namespace PrileTor.Tests
                 Assert.False(string.IsNullOrEmpty(events.Args.ExceptionMessage));
             }
             var wcf = (WCFServiceController<Item>)controllers[2];
-            var wcfEvents = Events.Of(wcf);
+            var wcfEvents = Of(wcf);
             wcf.MethodSearchObject(new SearchInput(), "ListTotal");
             Assert.Equal(5, wcfEvents.Wait().Result);
         }
@@ -160,12 +126,12 @@ namespace PrileTor.Tests
             {
                 int id = new TCPController<Item>("127.0.0.1", tcpPort, "standard/items", serviceTitle: "Item", secured: false).Create(new Item { Name = "tcp" }).Id;
                 var background = new TCPController<Item>("127.0.0.1", tcpPort, "standard/items", serviceTitle: "Item", secured: false, asynchronous: true);
-                var events = Events.Of(background);
+                var events = Of(background);
                 background.Read(id);
                 Assert.Equal("tcp", ((Item)events.Wait().Result).Name);
-                Assert.Equal(new[] { MethodType.Read, MethodType.ReadAsync, MethodType.ReadCallBack }, events.Messages.ToArray());
+                Assert.Equal(new[] { MethodType.Read, MethodType.ReadAsync, MethodType.ReadCallBack }, events.Messages.Cast<MethodType>().ToArray());
                 background = new TCPController<Item>("127.0.0.1", tcpPort, "standard/items", serviceTitle: "Item", secured: false, asynchronous: true);
-                events = Events.Of(background);
+                events = Of(background);
                 background.Method("Count");
                 Assert.Equal(1, events.Wait().Result);
                 Assert.Equal("OnObject", events.Seen.Single());

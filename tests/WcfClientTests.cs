@@ -36,59 +36,25 @@ namespace PrileTor.Tests
             return new ChannelFactory<C>(new BasicHttpBinding(), address);
         }
 
-        /// <summary>
-        /// Collects the events of one call and waits for the one that ends it.
-        /// </summary>
-        private class Events
+        private static Events Of(AbstractServiceClient<Item> client)
         {
-            public readonly List<string> Seen = new List<string>();
-            public readonly List<MethodType> Messages = new List<MethodType>();
-            public object Result;
-            public MethodEventArgs Args;
-            private readonly ManualResetEventSlim done = new ManualResetEventSlim();
+            var events = new Events();
+            client.OnMessage += events.Message;
+            client.OnObject += (o, a) => events.Done("OnObject", o, a);
+            client.OnContentObject += (o, a) => events.Done("OnContentObject", o, a);
+            client.OnContentObjectList += (o, a) => events.Done("OnContentObjectList", o, a);
+            return events;
+        }
 
-            public void Done(string name, object result, MethodEventArgs args)
-            {
-                lock (Seen)
-                    Seen.Add(name);
-                Result = result;
-                Args = args;
-                done.Set();
-            }
-
-            public void Message(object message)
-            {
-                lock (Messages)
-                    Messages.Add(((ActionMessage)message).MethodType);
-            }
-
-            public Events Wait()
-            {
-                Assert.True(done.Wait(TimeSpan.FromSeconds(20)), "no result event");
-                done.Reset();
-                return this;
-            }
-
-            public static Events Of(AbstractServiceClient<Item> client)
-            {
-                var events = new Events();
-                client.OnMessage += events.Message;
-                client.OnObject += (o, a) => events.Done("OnObject", o, a);
-                client.OnContentObject += (o, a) => events.Done("OnContentObject", o, a);
-                client.OnContentObjectList += (o, a) => events.Done("OnContentObjectList", o, a);
-                return events;
-            }
-
-            public static Events Of(CRUDController<Item> controller)
-            {
-                var events = new Events();
-                controller.OnMessage += events.Message;
-                controller.OnObject += (o, a) => events.Done("OnObject", o, a);
-                controller.OnExceptionObject += (o, a) => events.Done("OnExceptionObject", o, a);
-                controller.OnContentObject += (o, a) => events.Done("OnContentObject", o, a);
-                controller.OnContentObjectList += (o, a) => events.Done("OnContentObjectList", o, a);
-                return events;
-            }
+        private static Events Of(CRUDController<Item> controller)
+        {
+            var events = new Events();
+            controller.OnMessage += events.Message;
+            controller.OnObject += (o, a) => events.Done("OnObject", o, a);
+            controller.OnExceptionObject += (o, a) => events.Done("OnExceptionObject", o, a);
+            controller.OnContentObject += (o, a) => events.Done("OnContentObject", o, a);
+            controller.OnContentObjectList += (o, a) => events.Done("OnContentObjectList", o, a);
+            return events;
         }
 
         [Fact]
@@ -109,11 +75,11 @@ namespace PrileTor.Tests
         public void BackgroundCallsReportResultsProgressAndFailures()
         {
             var client = new WCFServiceClient<Item>(Factory<IWCFService<Item>>(), "Item");
-            var events = Events.Of(client);
+            var events = Of(client);
             client.CreateAsync(new Item { Name = "background" });
             var created = (Item)events.Wait().Result;
             Assert.Equal(MethodType.CreateAsync, events.Args.MethodType);
-            Assert.Equal(new[] { MethodType.CreateAsync, MethodType.CreateCallBack }, events.Messages.ToArray());
+            Assert.Equal(new[] { MethodType.CreateAsync, MethodType.CreateCallBack }, events.Messages.Cast<MethodType>().ToArray());
             client.ListAsync(new SearchInput());
             Assert.Equal(created.Id, ((List<Item>)events.Wait().Result).Single().Id);
             client.MethodAsync("Count");
@@ -159,11 +125,11 @@ namespace PrileTor.Tests
             var callBacks = new[] { MethodType.CreateCallBack, MethodType.CreateAsync, MethodType.CreateCallBack, MethodType.CreateAsync, MethodType.CreateCallBack };
             for (int i = 0; i < controllers.Length; i++)
             {
-                var events = Events.Of(controllers[i]);
+                var events = Of(controllers[i]);
                 Assert.Null(controllers[i].Create(new Item { Name = "mode " + i }));
                 Assert.Equal("mode " + i, ((Item)events.Wait().Result).Name);
                 Assert.Equal(callBacks[i], events.Args.MethodType);
-                Assert.Contains(callBacks[i] == MethodType.CreateAsync ? MethodType.CreateCallBack : MethodType.BeginCreate, events.Messages);
+                Assert.Contains(callBacks[i] == MethodType.CreateAsync ? MethodType.CreateCallBack : MethodType.BeginCreate, events.Messages.Cast<MethodType>());
                 controllers[i].Method("Count");
                 Assert.Equal(i + 1, events.Wait().Result);
                 controllers[i].Read("not a number");
@@ -184,7 +150,7 @@ namespace PrileTor.Tests
             };
             for (int i = 0; i < controllers.Length; i++)
             {
-                var events = Events.Of(controllers[i]);
+                var events = Of(controllers[i]);
                 controllers[i].Create(new Item { Name = "wcf " + i });
                 Assert.Equal("wcf " + i, ((Item)events.Wait().Result).Name);
                 controllers[i].MethodSearchList(new SearchInput(), "List");
