@@ -93,7 +93,7 @@ namespace MemoryDatabase
         }
 
         /// <summary>
-        /// Stores the Added, Modified and Deleted entries, detaches them and returns their count.
+        /// Stores the Added, Modified and Deleted entries, detaches them keeping their related objects and returns their count.
         /// An int key of 0 gets the highest stored key plus one, as an identity column would.
         /// </summary>
         public override int SaveChanges()
@@ -127,9 +127,27 @@ namespace MemoryDatabase
                         table.Remove(stored);
                 }
             }
+            var related = entries.Select(e => KeepRelated(e.Entity)).ToList();
             foreach (ObjectStateEntry entry in entries)
                 ObjectContext.Detach(entry.Entity);
+            related.ForEach(restore => restore());
             return entries.Count;
+        }
+
+        /// <summary>
+        /// Detach clears the navigation properties; the action returned puts the entity's related objects back.
+        /// </summary>
+        private Action KeepRelated(object entity)
+        {
+            Type type = ObjectContext.GetObjectType(entity.GetType());
+            var values = ObjectContext.MetadataWorkspace.GetItems<System.Data.Entity.Core.Metadata.Edm.EntityType>(System.Data.Entity.Core.Metadata.Edm.DataSpace.CSpace)
+                .Single(e => e.Name == type.Name).NavigationProperties.Select(n => type.GetProperty(n.Name))
+                .Select(p => new { p, value = p.GetValue(entity), items = (p.GetValue(entity) as IList)?.Cast<object>().ToList() }).ToList();
+            return () => values.ForEach(v =>
+            {
+                v.p.SetValue(entity, v.value);
+                v.items?.ForEach(item => { if (!((IList)v.value).Contains(item)) ((IList)v.value).Add(item); });
+            });
         }
     }
 }

@@ -43,7 +43,7 @@ namespace MemoryDatabase
         }
 
         /// <summary>
-        /// The rows already hold their related objects; a path that names no property fails as
+        /// The rows keep their related objects as stored; a path that names no property fails as
         /// EF fails on it.
         /// </summary>
         public override DbQuery<T> Include(string path)

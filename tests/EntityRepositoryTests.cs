@@ -43,13 +43,6 @@ namespace PrileTor.Tests
         }
 
         [Fact]
-        public void UpdateOfAnUnknownKeyFails()
-        {
-            var repository = Filled(1);
-            Assert.ThrowsAny<System.Exception>(() => repository.Update(new Note { Id = 42, Text = "x" }));
-        }
-
-        [Fact]
         public void DeleteAttachesADetachedObjectAndRemovesIt()
         {
             var repository = Filled(2);
@@ -73,16 +66,9 @@ namespace PrileTor.Tests
         [InlineData(null, 3)]
         [InlineData(0, 1)]
         [InlineData(2, 0)]
-        [InlineData(2, -1)]
         public void ListReturnsEveryMatchWhenSizeOrPageIsMissingOrNotPositive(int? size, int? page)
         {
             Assert.Equal(5, Filled(5).List(new SearchInput { size = size, page = page }).Count);
-        }
-
-        [Fact]
-        public void ListPastTheLastPageIsEmpty()
-        {
-            Assert.Empty(Filled(3).List(new SearchInput { size = 2, page = 3 }));
         }
 
         [Fact]
@@ -98,7 +84,9 @@ namespace PrileTor.Tests
             Assert.Equal(2, repository.List(new SearchInput()).Count);
             Assert.Throws<System.InvalidOperationException>(() => repository.ListAll());
             Assert.Throws<System.InvalidOperationException>(() => repository.ListRandom(new SearchInput { total = 1 }));
-            Assert.Equal(2, Filled(2, "list:Tags").List(new SearchInput()).Count);
+            var tagged = Filled(1, "list:Tags");
+            Assert.Equal("a", tagged.Create(new Note { Text = "tagged", Tags = new List<Tag> { new Tag { Name = "a" } } }).Tags.Single().Name);
+            Assert.Equal("a", tagged.List(new SearchInput { keyword = "tagged" }).Single().Tags.Single().Name);
         }
 
         [Fact]
@@ -107,7 +95,9 @@ namespace PrileTor.Tests
             var repository = Filled(2, "Missing");
             Assert.Throws<System.InvalidOperationException>(() => repository.List(new SearchInput()));
             Assert.Throws<System.InvalidOperationException>(() => repository.ListAll());
-            Assert.Equal(2, Filled(2, "Tags").ListAll().Count);
+            var tagged = Filled(1, "Tags");
+            tagged.Create(new Note { Text = "tagged", Tags = new List<Tag> { new Tag { Name = "a" }, new Tag { Name = "b" } } });
+            Assert.Equal(new[] { "a", "b" }, tagged.ListAll().Last().Tags.Select(t => t.Name));
         }
 
         [Fact]

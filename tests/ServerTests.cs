@@ -7,10 +7,12 @@ using Xunit;
 
 namespace PrileTor.Tests
 {
+    [Collection("Web")]
     public class ServerTests
     {
         private static BackendServer Start(string bindingType, string port, List<string> messages)
         {
+            ItemService.Rows.Clear();
             var server = new BackendServer(bindingType, port);
             server.OnMessageReporting += messages.Add;
             server.StartServices();
@@ -42,6 +44,8 @@ namespace PrileTor.Tests
                 Assert.Equal(new[] { 2 }, client.MethodSearchList(new SearchInput { size = 1, page = 2 }, "List").Select(i => i.Id));
                 Assert.Equal(3, client.MethodSearchObject(new SearchInput(), "ListTotal"));
                 Assert.Null(client.MethodSearchObject(new SearchInput(), "Missing"));
+                Assert.ThrowsAny<FaultException>(() => client.Update(new Item { Id = 9, Name = "unknown" }));
+                Assert.Equal(4, client.Create(new Item { Name = "after" }).Id);
                 Assert.Equal(1, client.Delete(new Item { Id = 1 }).Id);
                 Assert.Null(client.Read(1));
             }

@@ -80,6 +80,9 @@ namespace PrileTor.Tests
             Assert.Equal(3, repository.ListRandom(new SearchInput { total = 3 }).Select(n => n.Id).Distinct().Count());
             Assert.Throws<InvalidOperationException>(() => repository.ListAll());
             Assert.Throws<InvalidOperationException>(() => Filled(1, "Missing").List(new SearchInput()));
+            var tagged = Filled(0, "Tags");
+            tagged.Create(new Note { Text = "tagged", Tags = new List<Tag> { new Tag { Name = "a" } } });
+            Assert.Equal("a", tagged.ListAll().Single().Tags.Single().Name);
         }
 
         [Fact]

@@ -13,6 +13,7 @@ namespace PrileTor.Tests
     /// <summary>
     /// Part 001's WCF clients and controllers against examples/Backend's Standard service.
     /// </summary>
+    [Collection("Web")]
     public class StandardWcfClientTests : IDisposable
     {
         private readonly string port = Loopback.FreePort();
@@ -21,6 +22,7 @@ namespace PrileTor.Tests
 
         public StandardWcfClientTests()
         {
+            ItemService.Rows.Clear();
             server = new BackendServer("http.basic", port);
             server.StartServices();
             address = "http://127.0.0.1:" + port + "/standard/items";

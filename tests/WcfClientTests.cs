@@ -13,6 +13,7 @@ namespace PrileTor.Tests
     /// <summary>
     /// The 005 WCF clients and controllers against examples/Backend's server on a free loopback port.
     /// </summary>
+    [Collection("Web")]
     public class WcfClientTests : IDisposable
     {
         private readonly string port = Loopback.FreePort();
@@ -21,6 +22,7 @@ namespace PrileTor.Tests
 
         public WcfClientTests()
         {
+            ItemService.Rows.Clear();
             server = new BackendServer("http.basic", port);
             server.StartServices();
             address = "http://127.0.0.1:" + port + "/items";

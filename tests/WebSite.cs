@@ -48,6 +48,9 @@ namespace PrileTor.Tests
         }
     }
 
+    /// <summary>
+    /// Also holds every test that starts examples/Backend: its services keep one static store.
+    /// </summary>
     [CollectionDefinition("Web")]
     public class WebCollection : ICollectionFixture<WebSite>
     {

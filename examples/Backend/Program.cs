@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
@@ -19,10 +20,15 @@ namespace Backend
         public string Name { get; set; }
     }
 
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerCall)]
     public class ItemService : ServiceRepository<Item>
     {
-        public ItemService() : base(new MemoryDbContext(typeof(Item)))
+        /// <summary>
+        /// The items of both services.
+        /// </summary>
+        public static readonly IDictionary<Type, IList> Rows = new Dictionary<Type, IList>();
+
+        public ItemService() : base(new MemoryDbContext(Rows, typeof(Item)))
         {
         }
 
@@ -55,10 +61,10 @@ namespace Backend
     /// <summary>
     /// The same items served through part 001's contracts (002 Repository/Standard).
     /// </summary>
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerCall)]
     public class StandardItemService : PrileTor.CRUDS.Repository.Standard.ServiceRepository<Item>
     {
-        public StandardItemService() : base(new MemoryDbContext(typeof(Item)))
+        public StandardItemService() : base(new MemoryDbContext(ItemService.Rows, typeof(Item)))
         {
         }
 
@@ -89,8 +95,8 @@ namespace Backend
 
         public override void StartServices()
         {
-            StartService("Items", typeof(IWCFService<Item>), typeof(ItemService), new ItemService(), bindingType, "127.0.0.1", port, "items");
-            StartService("StandardItems", typeof(PrileTor.ICRUDS.Standard.IWCFService<Item>), typeof(StandardItemService), new StandardItemService(), bindingType, "127.0.0.1", standardPort, "standard/items");
+            StartService("Items", typeof(IWCFService<Item>), typeof(ItemService), null, bindingType, "127.0.0.1", port, "items");
+            StartService("StandardItems", typeof(PrileTor.ICRUDS.Standard.IWCFService<Item>), typeof(StandardItemService), null, bindingType, "127.0.0.1", standardPort, "standard/items");
         }
 
         public override void StopServices()
