@@ -116,6 +116,12 @@ namespace PrileTor.Tests
             view.Method("list");
             view.Method("upload");
             Assert.Equal("object list ", raised);
+            var wcfView = new CRUDView<Item>(Controller(ControllerType.WCFServiceController), ControllerType.WCFServiceController, viewModel);
+            wcfView.ResponseTypes.Add(new ResponseType { TargetMethod = "Count" });
+            var counted = new ManualResetEventSlim();
+            wcfView.OnObjectViewModel += (content, args) => counted.Set();
+            wcfView.Method("Count");
+            Assert.True(counted.Wait(TimeSpan.FromSeconds(20)), "no view-model event");
         }
 
         [Fact]

@@ -376,8 +376,7 @@ namespace PrileTor.ICRUDS.Standard
                 List<T> contentObjects = queryDelegate.EndInvoke(iResult);
 
                     ReportMessage(new ActionMessage { Message = "Listed successfully.", MethodType = MethodType.ListCallBack });
-                    // Each item is converted to object for the event, and a null result stays null
-                    // instead of becoming an empty list.
+                    // A null result is passed on as null.
                     ReportContentObjectList(contentObjects, new MethodEventArgs { MethodType = MethodType.ListAsync });
 
 

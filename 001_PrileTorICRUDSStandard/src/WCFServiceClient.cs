@@ -441,8 +441,6 @@ namespace PrileTor.ICRUDS.Standard
                 CRUDMethodContentListDelegate Delegate = (CRUDMethodContentListDelegate)stateObject.DelegateObject;
                 List<T> resultObject = Delegate.EndInvoke(asyncResult);
                 this.ReportMessage(new ActionMessage() { Message = "Completed successfully.", MethodType = MethodType.MethodContentListCallBack });
-                // The list is converted without a null check, unlike ListCallback. A null result
-                // throws there and is reported through the catch below as a failure.
                 this.ReportContentObjectList(resultObject, new MethodEventArgs { MethodType = MethodType.MethodContentListAsync, MethodInput = stateObject.MethodInput });
             }
             catch (Exception exc)
@@ -508,8 +506,6 @@ namespace PrileTor.ICRUDS.Standard
                 CRUDMethodSearchListDelegate Delegate = (CRUDMethodSearchListDelegate)stateObject.DelegateObject;
                 List<T> resultObject = Delegate.EndInvoke(asyncResult);
                 this.ReportMessage(new ActionMessage() { Message = "Completed successfully.", MethodType = MethodType.MethodSearchListCallBack });
-                // Same unchecked conversion as MethodContentListCallback: a null result becomes a
-                // failure report.
                 this.ReportContentObjectList(resultObject, new MethodEventArgs { MethodType = MethodType.MethodSearchListAsync, MethodInput = stateObject.MethodInput });
             }
             catch (Exception exc)

@@ -41,12 +41,18 @@ namespace PrileTor.ICRUDS.Standard.Controller
 
         public void ReportError(object contentObject, MethodEventArgs methodEventArgs)
         {
-            OnError?.Invoke(contentObject, methodEventArgs);
+            if (OnError != null)
+            {
+                OnError(contentObject, methodEventArgs);
+            }
         }
 
         public void ReportObject(object contentObject, MethodEventArgs methodEventArgs)
         {
-            OnObject?.Invoke(contentObject, methodEventArgs);
+            if (OnObject != null)
+            {
+                OnObject(contentObject, methodEventArgs);
+            }
         }
 
         public void ReportContentObject(T contentObject, MethodEventArgs methodEventArgs)

@@ -270,8 +270,7 @@ namespace PrileTor.ICRUDS.Standard.Controller
 					target = _tmp[0];
 
 					// Remove comes before Add because the header lives on the shared client and
-					// would otherwise gain a second value on each call; it also stays set for
-					// later requests.
+					// would otherwise gain a second value on each call.
 					HttpServiceClient.HttpClient.DefaultRequestHeaders.Remove("W-Target");
 					HttpServiceClient.HttpClient.DefaultRequestHeaders.Add("W-Target", _tmp[1]);
 				}
@@ -290,6 +289,7 @@ namespace PrileTor.ICRUDS.Standard.Controller
 			{
 				_response = HttpServiceClient.HttpClient.PostAsync(new Uri(string.Format("{0}/{1}", ServiceAddress, target)), null).Result;
 			}
+			HttpServiceClient.HttpClient.DefaultRequestHeaders.Remove("W-Target");
 
 			// Only 200 counts as success; any other status, including other 2xx codes, is reported
 			// and then thrown.
@@ -342,6 +342,7 @@ namespace PrileTor.ICRUDS.Standard.Controller
 				{
 					_response = HttpServiceClient.HttpClient.PostAsync(new Uri(string.Format("{0}/{1}", ServiceAddress, target)), new StringContent(GetJSONContent(contentObject), Encoding.UTF8, "application/json")).Result;
 				}
+				HttpServiceClient.HttpClient.DefaultRequestHeaders.Remove("W-Target");
 
 				if(_response.StatusCode == HttpStatusCode.OK)
 				{

@@ -261,14 +261,14 @@ namespace PrileTor.ICRUDS.Standard.Controller
 				{
 					target = _tmp[0];
 
-					// Clears any earlier value on the shared client first; the header then stays
-					// in place for later requests on it.
+					// Clears any earlier value on the shared client first.
 					HttpEmptyServiceClient.HttpClient.DefaultRequestHeaders.Remove("W-Target");
 					HttpEmptyServiceClient.HttpClient.DefaultRequestHeaders.Add("W-Target", _tmp[1]);
 				}
 			}
 			// Invoke service
 			HttpResponseMessage _response = HttpEmptyServiceClient.HttpClient.GetAsync(new Uri(string.Format("{0}/{1}", ServiceAddress, target))).Result;
+			HttpEmptyServiceClient.HttpClient.DefaultRequestHeaders.Remove("W-Target");
 			// Any status other than 200 is reported to listeners and then thrown as
 			// HttpRequestException.
 			if(_response.StatusCode == HttpStatusCode.OK)

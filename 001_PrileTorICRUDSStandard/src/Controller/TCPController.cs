@@ -114,9 +114,9 @@ namespace PrileTor.ICRUDS.Standard.Controller
                 ChannelFactory<IService<T>> channelFactory = new ChannelFactory<IService<T>>(this.GetTcpBinding, this.GetEndpointAddress);
                 m_ServiceClient = new ServiceClient<T>(channelFactory, this.ServiceTitle);
                 m_ServiceClient.OnMessage += new ObjectParamDelegate(M_ServiceClient_OnMessage);
-                m_ServiceClient.OnObject += M_ServiceClient_OnObject;
-                m_ServiceClient.OnContentObject += M_ServiceClient_OnContentObject;
-                m_ServiceClient.OnContentObjectList += M_ServiceClient_OnContentObjectList;
+                m_ServiceClient.OnObject += new AbstractServiceClient<T>.ObjectDelegate(M_ServiceClient_OnObject);
+                m_ServiceClient.OnContentObject += new AbstractServiceClient<T>.ContentObjectDelegate(M_ServiceClient_OnContentObject);
+                m_ServiceClient.OnContentObjectList += new AbstractServiceClient<T>.ContentObjectListDelegate(M_ServiceClient_OnContentObjectList);
             }
             return m_ServiceClient;
         }

@@ -17,8 +17,8 @@ namespace PrileTor.ICRUDS.Standard.Processor
     public ControllerType ControllerType { get; set; }
     public delegate void ViewModelDelegate(object viewModel, EventArgs eventArgs);
     /// <summary>
-    /// Raised after a single object or a list has been stored in the view model, never for Method
-    /// or MethodObject replies.
+    /// Raised after a single object, a list or a failure has been stored in the view model; Method
+    /// and MethodObject results go to OnObject.
     /// </summary>
     public event ViewModelDelegate? OnViewModel = null;
     private void ReportViewModel(ObserverObject<T>? viewModel, EventArgs eventArgs)
@@ -74,8 +74,8 @@ namespace PrileTor.ICRUDS.Standard.Processor
     
     #region[CRUD]
     /// <summary>
-    /// Marks the view model busy before delegating; it is reset to not busy only by the content,
-    /// list or exception handlers, so a call that raises none of them leaves it busy.
+    /// Marks the view model busy before delegating; it is reset to not busy by the handler of the
+    /// reply or of the failure, so a call that raises none of them leaves it busy.
     /// </summary>
     public override T? Create(T contentObject)
     {
@@ -153,10 +153,6 @@ namespace PrileTor.ICRUDS.Standard.Processor
     {
       ReportMessage((ActionMessage)parameter);
     }
-    /// <summary>
-    /// Replies from Method and MethodObject carry raw strings, not T, so they are passed on as they
-    /// are; every other method type is cast to T and stored in the view model.
-    /// </summary>
     private void M_CRUDController_OnContentObject(T contentObject, MethodEventArgs eventArgs)
     {
       ReportMessage(new ActionMessage
@@ -231,8 +227,7 @@ namespace PrileTor.ICRUDS.Standard.Processor
       });
     }
     /// <summary>
-    /// Expects the reported object to be a string; the cast in the message throws for any other
-    /// type.
+    /// Shows the failure's message, or else the reported object as text, in the view model.
     /// </summary>
     private void M_CRUDController_OnExceptionObject(object? contentObject, MethodEventArgs eventArgs)
     {

@@ -31,7 +31,7 @@ namespace PrileTor.ICRUDS.Standard.Views
         {
             if (processMethods)
             {
-                crudController.OnObject += CrudController_OnContentObject;
+                crudController.OnObject += new CRUDController<T>.ObjectDelegate(CrudController_OnContentObject);
             }
         }
 
@@ -40,7 +40,7 @@ namespace PrileTor.ICRUDS.Standard.Views
         {
             if (processMethods)
             {
-                this.m_CRUDController.OnObject += CrudController_OnContentObject;
+                this.m_CRUDController.OnObject += new CRUDController<T>.ObjectDelegate(CrudController_OnContentObject);
             }
         }
 
@@ -49,8 +49,10 @@ namespace PrileTor.ICRUDS.Standard.Views
         /// </summary>
         private void CrudController_OnContentObject(object contentObject, MethodEventArgs eventArgs)
         {
-            // for methods only
-            if (eventArgs.MethodType == MethodType.Method || eventArgs.MethodType == MethodType.MethodObject)
+            // for method results, as the controllers report them; a failure carries no MethodInput
+            if (!eventArgs.Exception && (eventArgs.MethodType == MethodType.Method || eventArgs.MethodType == MethodType.MethodObject
+                || eventArgs.MethodType == MethodType.MethodCallBack || eventArgs.MethodType == MethodType.MethodObjectCallBack
+                || eventArgs.MethodType == MethodType.MethodAsync || eventArgs.MethodType == MethodType.MethodObjectAsync))
             {
                 // Every matching entry fires. Two entries with the same TargetMethod notify twice,
                 // and possibly both view-model events.

@@ -156,8 +156,8 @@ namespace PrileTor.ICRUDS.Controller
 
         private void M_HttpServiceClient_OnHttpExceptionResponse(object source, HttpResponseEventArgument httpResponseEventArgument)
         {
-            // Forwards the failure text as content with no errors, tagged with the method type and
-            // target of the failed call.
+            // Forwards the raw response text as content with no errors, tagged with the method
+            // type and target of the failed call.
             ReportExceptionObject(
                 new CRUDSObjectResponse() { content = httpResponseEventArgument.ResponseContent, errors = null },
                 new MethodEventArgs() { MethodType = httpResponseEventArgument.MethodType, MethodInput = new MethodInput() { Target = httpResponseEventArgument.Target }, Exception = true, ExceptionMessage = httpResponseEventArgument.ResponseContent });

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Linq;
 using PrileTor.ICRUDS.CRUDS;
 using PrileTor.ICRUDS.Controller;
 using PrileTor.ICRUDS.Model;
@@ -299,9 +298,20 @@ namespace PrileTor.ICRUDS.Processor
             m_CRUDViewModel.SetProcessing(false);
             m_CRUDViewModel.SetStatus("object");
             if (eventArgs.Exception)
-                m_CRUDViewModel.SetErrors((m_CRUDViewModel.GetErrors() ?? new ErrorObject[0]).Concat(new[] { new ErrorObject() { field = "", defaultMessage = eventArgs.ExceptionMessage } }).ToArray());
+            {
+                List<ErrorObject> errors = null;
+                ErrorObject[] oldErrors = m_CRUDViewModel.GetErrors();
+                if (oldErrors != null)
+                    errors = new List<ErrorObject>(oldErrors);
+                else
+                    errors = new List<ErrorObject>();
+                errors.Add(new ErrorObject() { field = "", defaultMessage = eventArgs.ExceptionMessage });
+                m_CRUDViewModel.SetErrors(errors.ToArray());
+            }
             else
+            {
                 m_CRUDViewModel.SetObject(contentObject);
+            }
             ReportViewModel(m_CRUDViewModel, eventArgs);
 
             ReportMessage(new ActionMessage() { Message = "CRUDProcessor reporting object complete." });
