@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -8,13 +10,21 @@ using Xunit;
 namespace PrileTor.Tests
 {
     [Collection("Web")]
-    public class WebControllerTests
+    public class WebControllerTests : IDisposable
     {
         private readonly string address;
+        private readonly string uploads;
 
         public WebControllerTests(WebSite site)
         {
             address = site.Address;
+            uploads = site.Uploads;
+        }
+
+        public void Dispose()
+        {
+            foreach (string name in new[] { "up.txt", "new.txt", "a.txt" })
+                File.Delete(Path.Combine(uploads, name));
         }
 
         private JObject Send(string path, string json = null, string target = null, HttpContent content = null, string token = null, string cookie = null)
@@ -172,7 +182,8 @@ namespace PrileTor.Tests
                 string token = (string)JToken.Parse(response.Content.ReadAsStringAsync().Result);
                 string cookie = response.Headers.GetValues("Set-Cookie").First(c => c.StartsWith("__RequestVerificationToken")).Split(';')[0];
                 Assert.Equal("kept", (string)Send("secureitems/update", new JObject { ["Id"] = id, ["Name"] = "kept" }.ToString(), token: token, cookie: cookie)["content"]["Name"]);
-                Assert.Equal("doc", (string)Send("secureitems/createfilecontent", content: Form("a.txt", 1, "Name", "doc"), token: token, cookie: cookie)["content"]["Name"]);
+                int stored = (int)Send("secureitems/createfilecontent", content: Form("a.txt", 1, "Name", "doc"), token: token, cookie: cookie)["content"]["Id"];
+                Assert.Equal("a.txt", (string)Send("secureitems/read/" + stored)["content"]["FileName"]);
             }
         }
     }

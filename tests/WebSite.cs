@@ -14,12 +14,14 @@ namespace PrileTor.Tests
     {
         private readonly Process process;
         public readonly string Address;
+        public readonly string Uploads;
 
         public WebSite()
         {
             string directory = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(directory, "examples/Web/run.sh")))
                 directory = Path.GetDirectoryName(directory.TrimEnd('/'));
+            Uploads = Path.Combine(directory, "examples/Web/uploads");
             string port = Loopback.FreePort();
             Address = "http://127.0.0.1:" + port + "/";
             process = Process.Start(new ProcessStartInfo("bash", Path.Combine(directory, "examples/Web/run.sh") + " " + port) { UseShellExecute = false });

@@ -97,6 +97,15 @@ namespace Web
         {
             return Convert.ToInt32(key);
         }
+
+        /// <summary>
+        /// Stores the item with the name of its uploaded file, as a new row or over the stored one.
+        /// </summary>
+        public static Item SaveFileContent(CRUDLMRepository<Item> repository, Item item, string fileName, bool stored)
+        {
+            item.FileName = fileName;
+            return stored ? repository.Update(item) : repository.Create(item);
+        }
     }
 
     public class ItemsController : FlexController<Item>
@@ -122,14 +131,12 @@ namespace Web
 
         protected override async Task<Item> SaveNewFileContent(Item contentObject, string fileName)
         {
-            contentObject.FileName = fileName;
-            return GetRepository().Create(contentObject);
+            return ItemRepository.SaveFileContent(GetRepository(), contentObject, fileName, false);
         }
 
         protected override async Task<Item> SaveExistingFileContent(Item contentObject, string fileName)
         {
-            contentObject.FileName = fileName;
-            return GetRepository().Update(contentObject);
+            return ItemRepository.SaveFileContent(GetRepository(), contentObject, fileName, true);
         }
     }
 
@@ -138,6 +145,16 @@ namespace Web
         protected override CRUDLMRepository<Item> GetRepository()
         {
             return m_CRUDLMRepository ?? new ItemRepository();
+        }
+
+        protected override async Task<Item> SaveNewFileContent(Item contentObject, string fileName)
+        {
+            return ItemRepository.SaveFileContent(GetRepository(), contentObject, fileName, false);
+        }
+
+        protected override async Task<Item> SaveExistingFileContent(Item contentObject, string fileName)
+        {
+            return ItemRepository.SaveFileContent(GetRepository(), contentObject, fileName, true);
         }
 
         /// <summary>
