@@ -66,11 +66,15 @@ namespace MemoryDatabase
             }
         }
 
+        private System.Data.Entity.Core.Metadata.Edm.EntityType Metadata(Type type)
+        {
+            return ObjectContext.MetadataWorkspace.GetItems<System.Data.Entity.Core.Metadata.Edm.EntityType>(System.Data.Entity.Core.Metadata.Edm.DataSpace.CSpace)
+                .Single(e => e.Name == type.Name);
+        }
+
         internal PropertyInfo[] KeyProperties(Type type)
         {
-            var entityType = ObjectContext.MetadataWorkspace.GetItems<System.Data.Entity.Core.Metadata.Edm.EntityType>(System.Data.Entity.Core.Metadata.Edm.DataSpace.CSpace)
-                .Single(e => e.Name == type.Name);
-            return entityType.KeyMembers.Select(m => type.GetProperty(m.Name)).ToArray();
+            return Metadata(type).KeyMembers.Select(m => type.GetProperty(m.Name)).ToArray();
         }
 
         internal object FindRow(Type type, object[] keyValues)
@@ -140,8 +144,7 @@ namespace MemoryDatabase
         private Action KeepRelated(object entity)
         {
             Type type = ObjectContext.GetObjectType(entity.GetType());
-            var values = ObjectContext.MetadataWorkspace.GetItems<System.Data.Entity.Core.Metadata.Edm.EntityType>(System.Data.Entity.Core.Metadata.Edm.DataSpace.CSpace)
-                .Single(e => e.Name == type.Name).NavigationProperties.Select(n => type.GetProperty(n.Name))
+            var values = Metadata(type).NavigationProperties.Select(n => type.GetProperty(n.Name))
                 .Select(p => new { p, value = p.GetValue(entity), items = (p.GetValue(entity) as IList)?.Cast<object>().ToList() }).ToList();
             return () => values.ForEach(v =>
             {
