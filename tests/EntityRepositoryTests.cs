@@ -1,5 +1,9 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using MemoryDatabase;
+using PrileTor.CRUDS.Repository;
 using PrileTor.ICRUDS;
 using Xunit;
 
@@ -60,6 +64,15 @@ namespace PrileTor.Tests
             var page = repository.List(new SearchInput { keyword = "note", size = 2, page = 2 });
             Assert.Equal(new[] { 12, 13 }, page.Select(n => n.Id));
             Assert.Contains("PostList", repository.Calls);
+        }
+
+        [Fact]
+        public void ListWithoutASortOfItsOwnPagesInKeyOrder()
+        {
+            var repository = new EntityRepository<Note>(new MemoryDbContext(new Dictionary<Type, IList>(), typeof(Note)), "", false, false);
+            repository.Create(new Note { Id = 5, Text = "five" });
+            repository.Create(new Note { Id = 3, Text = "three" });
+            Assert.Equal(new[] { 3 }, repository.List(new SearchInput { size = 1, page = 1 }).Select(n => n.Id));
         }
 
         [Theory]

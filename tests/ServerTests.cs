@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.ServiceModel;
 using Backend;
 using PrileTor.ICRUDS;
@@ -83,6 +85,32 @@ namespace PrileTor.Tests
             server.StopServices();
             Assert.Equal("ITEMS ALREADY PUBLISHED", messages[5]);
             Assert.Equal("STANDARDITEMS CLOSING OK", messages.Last());
+        }
+
+        [Fact]
+        public void AFailedOrStoppedServiceStartsAgainUnderItsName()
+        {
+            var messages = new List<string>();
+            string port = Loopback.FreePort();
+            var taken = new TcpListener(IPAddress.Loopback, int.Parse(port));
+            taken.Start();
+            var server = Start("https.basic", port, messages);
+            taken.Stop();
+            Assert.Equal("ITEMS FAILED", messages[1]);
+            server.StartServices();
+            server.StopServices();
+            server.StartServices();
+            var factory = new ChannelFactory<IWCFService<Item>>(new BasicHttpBinding(), "http://127.0.0.1:" + port + "/items");
+            try
+            {
+                Assert.Equal("again", factory.CreateChannel().Create(new Item { Name = "again" }).Name);
+            }
+            finally
+            {
+                factory.Abort();
+                server.StopServices();
+            }
+            Assert.Equal(2, messages.Count(m => m == "ITEMS PUBLISHING OK"));
         }
 
         [Fact]

@@ -86,6 +86,15 @@ namespace PrileTor.Tests
         }
 
         [Fact]
+        public void ListWithoutASortOfItsOwnPagesInKeyOrder()
+        {
+            var repository = new EntityRepository<Note>(new MemoryDbContext(new Dictionary<Type, IList>(), typeof(Note)));
+            repository.Create(new Note { Id = 5, Text = "five" });
+            repository.Create(new Note { Id = 3, Text = "three" });
+            Assert.Equal(new[] { 3 }, repository.List(new SearchInput { size = 1, page = 1 }).Select(n => n.Id));
+        }
+
+        [Fact]
         public void MethodsByNameAndNullForAnUnknownName()
         {
             var repository = Filled(3);

@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Entity;
+using System.Data.Entity.Core.Metadata.Edm;
+using System.Data.Entity.Infrastructure;
+using System.Linq.Expressions;
 using PrileTor.ICRUDS;
 using System.Linq;
 
@@ -63,12 +66,19 @@ namespace PrileTor.CRUDS.Repository
             return query;
         }
         /// <summary>
-        /// The base cast succeeds only when the query is already ordered; a plain DbSet query fails
-        /// here, so list operations rely on subclasses overriding this or returning null.
+        /// Orders by the entity's key, since EF6 pages (Skip) only ordered queries; subclasses
+        /// override this for another order or return null to list unordered.
         /// </summary>
         protected virtual IOrderedQueryable<T> SortRecords(IQueryable<T> query, SearchInput queryObject = null)
         {
-            return (IOrderedQueryable<T>)query;
+            ParameterExpression record = Expression.Parameter(typeof(T));
+            Expression sorted = query.Expression;
+            foreach (EdmMember key in ((IObjectContextAdapter)context).ObjectContext.CreateObjectSet<T>().EntitySet.ElementType.KeyMembers)
+            {
+                LambdaExpression keyValue = Expression.Lambda(Expression.Property(record, key.Name), record);
+                sorted = Expression.Call(typeof(Queryable), sorted == query.Expression ? "OrderBy" : "ThenBy", new[] { typeof(T), keyValue.ReturnType }, sorted, Expression.Quote(keyValue));
+            }
+            return (IOrderedQueryable<T>)query.Provider.CreateQuery<T>(sorted);
         }
         /// <summary>
         /// "All" and "List" hooks default to the shared Query/Sort methods, so overriding those two
@@ -210,8 +220,7 @@ namespace PrileTor.CRUDS.Repository
             if (this.context.SaveChanges() > 0)
             {
                 res = PostDelete(res);
-                // The original object is returned; the PostDelete result is discarded.
-                return contentObject;
+                return res;
             }
             return null;
         }

@@ -243,10 +243,16 @@ namespace PrileTor.CRUDS.Indigo
                 lock (m_HostServiceLock)
                 {
                     ServiceHost serviceHost = null;
-                    // A name already in the table is never rebuilt here; its state is only
-                    // reported. Faulted or Closed hosts stay until StopService removes them.
+                    // A live host under the name is only reported; a Faulted or Closed one is
+                    // aborted and dropped, and the service is built again.
                     if (HostedServices.Contains(serviceName))
                         serviceHost = (ServiceHost)HostedServices[serviceName];
+                    if (serviceHost != null && (serviceHost.State == CommunicationState.Faulted || serviceHost.State == CommunicationState.Closed))
+                    {
+                        serviceHost.Abort();
+                        HostedServices.Remove(serviceName);
+                        serviceHost = null;
+                    }
                     if (serviceHost != null)
                     {
                         try
@@ -330,10 +336,7 @@ namespace PrileTor.CRUDS.Indigo
                                 if (enableSecurity)
                                 {
                                     SetHttpsAuthorizationPolicy(serviceHost);
-                                    // "https.basic" does not start with "http.basic", so it falls
-                                    // through to NetHttpsBinding. Only the exact "http.basic"
-                                    // prefix selects the basic binding.
-                                    if (bindingType.StartsWith("http.basic"))
+                                    if (bindingType.StartsWith("http.basic") || bindingType.StartsWith("https.basic"))
                                     {
                                         var nb = new BasicHttpsBinding(BasicHttpsSecurityMode.Transport);
                                         nb.MessageEncoding = WSMessageEncoding.Text;
@@ -357,7 +360,7 @@ namespace PrileTor.CRUDS.Indigo
                                 }
                                 else
                                 {
-                                    if (bindingType.StartsWith("http.basic"))
+                                    if (bindingType.StartsWith("http.basic") || bindingType.StartsWith("https.basic"))
                                     {
                                         var nb = new BasicHttpBinding(BasicHttpSecurityMode.None);
                                         nb.MessageEncoding = WSMessageEncoding.Text;
@@ -388,10 +391,10 @@ namespace PrileTor.CRUDS.Indigo
                             // The behaviour is applied before Open, because a WCF description can
                             // no longer be changed after the host opens.
                             SetServiceBehaviour(serviceHost, maxRecords);
-                            // The host is stored before Open, so if Open fails it stays in the
-                            // table as Faulted and blocks a restart under the same name.
-                            HostedServices.Add(serviceName, serviceHost);
+                            // The host is stored once it is open, so a failed Open leaves no
+                            // host under the name and the start can be tried again.
                             serviceHost.Open();
+                            HostedServices.Add(serviceName, serviceHost);
                             ReportMessage(string.Format("{0} PUBLISHING OK", serviceName));
                         }
                     }
@@ -438,10 +441,10 @@ namespace PrileTor.CRUDS.Indigo
                         }
                         else if (serviceHost != null)
                         {
-                            // Faulted, Closing and Closed hosts are dropped without calling Close
-                            // or Abort.
+                            // Faulted, Closing and Closed hosts are aborted and dropped.
                             if (serviceHost.State == CommunicationState.Faulted || serviceHost.State == CommunicationState.Closing || serviceHost.State == CommunicationState.Closed)
                             {
+                                serviceHost.Abort();
                                 HostedServices.Remove(serviceName);
                                 serviceHost = null;
                                 ReportMessage(string.Format("{0} ALREADY CLOSED", serviceName));
@@ -452,7 +455,7 @@ namespace PrileTor.CRUDS.Indigo
                                 {
                                     // After a successful Close the host stays in the table as
                                     // Closed; a later StopService removes it, and StartService
-                                    // will not reopen it until then.
+                                    // builds the service again.
                                     serviceHost.Close();
                                     ReportMessage(string.Format("{0} CLOSING OK", serviceName));
                                 }

@@ -5,6 +5,8 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
 using System.Data.Entity;
+using System.Data.Entity.Core.Metadata.Edm;
+using System.Data.Entity.Infrastructure;
 
 namespace PrileTor.CRUDS.Repository.Standard
 {
@@ -117,9 +119,19 @@ namespace PrileTor.CRUDS.Repository.Standard
 			return query;
 		}
 
+		/// <summary>
+		/// Ordena pela chave da entidade, pois o EF só pagina (Skip) consultas ordenadas
+		/// </summary>
 		protected virtual IOrderedQueryable<T> SortRecords(IQueryable<T> query, SearchInput queryObject = null)
 		{
-			return (IOrderedQueryable<T>)query;
+			ParameterExpression record = Expression.Parameter(typeof(T));
+			Expression sorted = query.Expression;
+			foreach (EdmMember key in ((IObjectContextAdapter)context).ObjectContext.CreateObjectSet<T>().EntitySet.ElementType.KeyMembers)
+			{
+				LambdaExpression keyValue = Expression.Lambda(Expression.Property(record, key.Name), record);
+				sorted = Expression.Call(typeof(Queryable), sorted == query.Expression ? "OrderBy" : "ThenBy", new[] { typeof(T), keyValue.ReturnType }, sorted, Expression.Quote(keyValue));
+			}
+			return (IOrderedQueryable<T>)query.Provider.CreateQuery<T>(sorted);
 		}
 
 		protected virtual IQueryable<T> QueryAllRecords(IQueryable<T> query)
@@ -241,7 +253,7 @@ namespace PrileTor.CRUDS.Repository.Standard
 			if (context.SaveChanges() > 0)
 			{
 				returnObject = PostDelete(returnObject);
-				return contentObject;
+				return returnObject;
 			}
 			else
 				return null;
