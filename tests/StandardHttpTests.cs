@@ -76,7 +76,7 @@ namespace PrileTor.Tests
             Assert.Throws<HttpRequestException>(() => controller.MethodObject(new Item(), "missing"));
             controller.MethodObject(new Item { Id = created.Id, Name = "targeted" }, "create:Update");
             Assert.Equal(new[] { "Create client", "Read client", "error Name", "exception Request failed: NotFound", "MethodObject create" }, seen.Where(s => !s.StartsWith("List ")));
-            Assert.Equal("targeted", controller.Read(created.Id.ToString()).Name);
+            Assert.Equal("targeted", controller.Read(created.Id).Name);
             Assert.True(controller.Create(new Item { Name = "after" }).Id > created.Id);
         }
 

@@ -111,13 +111,18 @@ namespace PrileTor.ICRUDS.Standard
 
         /// <summary>
         /// Reading CRUDAsyncService here creates a channel when none exists, only to abort it, and
-        /// fails when no async factory was given; the empty catch swallows that. The synchronous
-        /// channel is left untouched.
+        /// fails when no async factory was given; the empty catch swallows that.
         /// </summary>
         public virtual void Disconnect()
         {
             try
             {
+                if (m_CRUDService != null)
+                {
+                    ((ICommunicationObject)m_CRUDService).Faulted -= m_CRUDService_Faulted;
+                    ((ICommunicationObject)m_CRUDService).Abort();
+                    m_CRUDService = null;
+                }
                 if (CRUDAsyncService != null)
                 {
                     ((ICommunicationObject)CRUDAsyncService).Faulted -= m_CRUDAsyncService_Faulted;

@@ -222,9 +222,7 @@ namespace PrileTor.ICRUDS.Standard.Controller
 		public override T Read(object id)
 		{
 			ReportMessage(new ActionMessage() { MethodType = MethodType.Read, Message = string.Format("HttpClientController reading content ({0}) object.", id.ToString()) });
-			// The id is cast rather than converted, so any id that is not a string throws
-			// InvalidCastException here.
-			CRUDSContentResponse<T> _result = JsonConvert.DeserializeObject<CRUDSContentResponse<T>>(HttpServiceClient.Read((string)id));
+			CRUDSContentResponse<T> _result = JsonConvert.DeserializeObject<CRUDSContentResponse<T>>(HttpServiceClient.Read(id.ToString()));
 			
 
 			return _result.content;
@@ -260,6 +258,7 @@ namespace PrileTor.ICRUDS.Standard.Controller
 			ReportMessage(new ActionMessage() { MethodType = MethodType.Method, Message = string.Format("HttpClientController invoking {0} method.", target) });
 
 			// Target name indicates Content and target Method
+			string _wTarget = null;
 			if(target.IndexOf(":") > 0)
 			{
 				// Remove web header attribute
@@ -268,28 +267,26 @@ namespace PrileTor.ICRUDS.Standard.Controller
 				if(_tmp.Length == 2)
 				{
 					target = _tmp[0];
-
-					// Remove comes before Add because the header lives on the shared client and
-					// would otherwise gain a second value on each call.
-					HttpServiceClient.HttpClient.DefaultRequestHeaders.Remove("W-Target");
-					HttpServiceClient.HttpClient.DefaultRequestHeaders.Add("W-Target", _tmp[1]);
+					_wTarget = _tmp[1];
 				}
 			}
 			// Invoke service
-			HttpResponseMessage _response = null;
+			HttpRequestMessage _request = null;
 			// Only "Read" in any casing is sent as GET; every other target is sent as a POST with
 			// no body.
 			if(target.Equals("Read", StringComparison.OrdinalIgnoreCase))
 			{
-				// Blocking on Result makes this call synchronous and wraps transport failures in
-				// AggregateException.
-				_response = HttpServiceClient.HttpClient.GetAsync(new Uri(string.Format("{0}/{1}", ServiceAddress, target))).Result;
+				_request = new HttpRequestMessage(HttpMethod.Get, new Uri(string.Format("{0}/{1}", ServiceAddress, target)));
 			}
 			else
 			{
-				_response = HttpServiceClient.HttpClient.PostAsync(new Uri(string.Format("{0}/{1}", ServiceAddress, target)), null).Result;
+				_request = new HttpRequestMessage(HttpMethod.Post, new Uri(string.Format("{0}/{1}", ServiceAddress, target)));
 			}
-			HttpServiceClient.HttpClient.DefaultRequestHeaders.Remove("W-Target");
+			if(_wTarget != null)
+				_request.Headers.Add("W-Target", _wTarget);
+			// Blocking on Result makes this call synchronous and wraps transport failures in
+			// AggregateException.
+			HttpResponseMessage _response = HttpServiceClient.HttpClient.SendAsync(_request).Result;
 
 			// Only 200 counts as success; any other status, including other 2xx codes, is reported
 			// and then thrown.
@@ -318,6 +315,7 @@ namespace PrileTor.ICRUDS.Standard.Controller
 				ReportMessage(new ActionMessage() { MethodType = MethodType.MethodObject, Message = string.Format("HttpClientController invoking {0} content method.", target) });
 
 				// Target name indicates Content and target Method
+				string _wTarget = null;
 				if(target.IndexOf(":") > 0)
 				{
 					// Remove web header attribute
@@ -326,23 +324,24 @@ namespace PrileTor.ICRUDS.Standard.Controller
 					if(_tmp.Length == 2)
 					{
 						target = _tmp[0];
-						HttpServiceClient.HttpClient.DefaultRequestHeaders.Remove("W-Target");
-						HttpServiceClient.HttpClient.DefaultRequestHeaders.Add("W-Target", _tmp[1]);
+						_wTarget = _tmp[1];
 					}
 				}
 				// Invoke service
-				HttpResponseMessage _response = null;
+				HttpRequestMessage _request = null;
 				if(target.Equals("Read", StringComparison.OrdinalIgnoreCase))
 				{
 					// For Read the content object is appended to the path through ToString, so it
 					// must print as the id the service expects.
-					_response = HttpServiceClient.HttpClient.GetAsync(new Uri(string.Format("{0}/{1}/{2}", ServiceAddress, target, contentObject.ToString()))).Result;
+					_request = new HttpRequestMessage(HttpMethod.Get, new Uri(string.Format("{0}/{1}/{2}", ServiceAddress, target, contentObject.ToString())));
 				}
 				else
 				{
-					_response = HttpServiceClient.HttpClient.PostAsync(new Uri(string.Format("{0}/{1}", ServiceAddress, target)), new StringContent(GetJSONContent(contentObject), Encoding.UTF8, "application/json")).Result;
+					_request = new HttpRequestMessage(HttpMethod.Post, new Uri(string.Format("{0}/{1}", ServiceAddress, target))) { Content = new StringContent(GetJSONContent(contentObject), Encoding.UTF8, "application/json") };
 				}
-				HttpServiceClient.HttpClient.DefaultRequestHeaders.Remove("W-Target");
+				if(_wTarget != null)
+					_request.Headers.Add("W-Target", _wTarget);
+				HttpResponseMessage _response = HttpServiceClient.HttpClient.SendAsync(_request).Result;
 
 				if(_response.StatusCode == HttpStatusCode.OK)
 				{

@@ -252,6 +252,7 @@ namespace PrileTor.ICRUDS.Standard.Controller
 			ReportMessage(new ActionMessage() { MethodType = MethodType.EmptyMethod, Message = string.Format("HttpEmptyClientController invoking {0} method.", target) });
 
 			// Target name indicates Content and target Method
+			string _wTarget = null;
 			if(target.IndexOf(":") > 0)
 			{
 				// Remove web header attribute
@@ -260,15 +261,14 @@ namespace PrileTor.ICRUDS.Standard.Controller
 				if(_tmp.Length == 2)
 				{
 					target = _tmp[0];
-
-					// Clears any earlier value on the shared client first.
-					HttpEmptyServiceClient.HttpClient.DefaultRequestHeaders.Remove("W-Target");
-					HttpEmptyServiceClient.HttpClient.DefaultRequestHeaders.Add("W-Target", _tmp[1]);
+					_wTarget = _tmp[1];
 				}
 			}
 			// Invoke service
-			HttpResponseMessage _response = HttpEmptyServiceClient.HttpClient.GetAsync(new Uri(string.Format("{0}/{1}", ServiceAddress, target))).Result;
-			HttpEmptyServiceClient.HttpClient.DefaultRequestHeaders.Remove("W-Target");
+			HttpRequestMessage _request = new HttpRequestMessage(HttpMethod.Get, new Uri(string.Format("{0}/{1}", ServiceAddress, target)));
+			if(_wTarget != null)
+				_request.Headers.Add("W-Target", _wTarget);
+			HttpResponseMessage _response = HttpEmptyServiceClient.HttpClient.SendAsync(_request).Result;
 			// Any status other than 200 is reported to listeners and then thrown as
 			// HttpRequestException.
 			if(_response.StatusCode == HttpStatusCode.OK)

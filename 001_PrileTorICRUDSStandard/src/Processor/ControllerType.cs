@@ -2,6 +2,6 @@ namespace PrileTor.ICRUDS.Standard.Processor
 {
     public enum ControllerType
     {
-        TCPController, HTTPController, ServiceController, WCFServiceController, HttpClientController
+        TCPController, HTTPController, ServiceController, WCFServiceController, HttpClientController, HttpEmptyClientController, EmptyServiceController, WCFEmptyServiceController
     }
 }

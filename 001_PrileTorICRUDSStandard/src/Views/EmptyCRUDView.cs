@@ -136,7 +136,7 @@ namespace PrileTor.ICRUDS.Standard.Views
                                 {
                                     // This assumes the content is a JSON string. A non-string
                                     // object makes the cast throw.
-                                    var eC = JsonConvert.DeserializeObject<CRUDSContentListResponse<T>>((string)contentObject);
+                                    var eC = JsonConvert.DeserializeObject<CRUDSContentListResponse<T>>((string)contentObject) ?? new CRUDSContentListResponse<T>();
                                     // A missing "contents" property becomes an empty collection,
                                     // so the bound list is cleared rather than left stale.
                                     CRUDViewModel.SetContentsList(new ObservableCollection<T>(eC.contents==null ? new List<T>() : eC.contents));
@@ -180,7 +180,7 @@ namespace PrileTor.ICRUDS.Standard.Views
                                 }
                                 else
                                 {
-                                    var eC = JsonConvert.DeserializeObject<CRUDSContentResponse<T>>((string)contentObject);
+                                    var eC = JsonConvert.DeserializeObject<CRUDSContentResponse<T>>((string)contentObject) ?? new CRUDSContentResponse<T>();
                                     // A null content keeps the previously shown object, but
                                     // listeners are still notified with null on the next line.
                                     if (eC.content != null)
