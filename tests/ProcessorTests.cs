@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Threading;
 using Backend;
@@ -102,6 +103,20 @@ namespace PrileTor.Tests
             Assert.False(viewModel.GetProcessing());
             Assert.Equal("exception", viewModel.GetStatus());
             Assert.False(string.IsNullOrEmpty(viewModel.GetErrors().Single().defaultMessage));
+        }
+
+        [Fact]
+        public void BoundStateFollowsProcessingAndAContentMethodOverHttpFailsBeforeTheViewModelIsBusy()
+        {
+            var viewModel = new ObserverObject<Item>();
+            var changed = new List<string>();
+            viewModel.PropertyChanged += (sender, args) => changed.Add(args.PropertyName);
+            var processor = Processor(ControllerType.HttpClientController, viewModel);
+            Assert.Throws<InvalidCastException>(() => processor.MethodContent(new Item { Name = "x" }, "create"));
+            Assert.Empty(changed);
+            Run(processor, () => processor.Create(new Item { Name = "bound" }));
+            Assert.Equal(2, changed.Count(name => name == "Normal"));
+            Assert.Equal("content", TypeDescriptor.GetProperties(viewModel)["Status"].GetValue(viewModel));
         }
 
         [Fact]

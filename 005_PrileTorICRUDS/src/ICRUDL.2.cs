@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Newtonsoft.Json;
 using System.Threading.Tasks;
 using System.ServiceModel;
@@ -38,7 +39,7 @@ namespace PrileTor.ICRUDS
     /// <typeparam name="T"></typeparam>
     public interface ICRUDM<T> : ICRUD<T> where T: class
     {
-        Task<T> ListAsync(object criteria);
+        Task<List<T>> ListAsync(object criteria);
         Task<object> Method(string target);
         /// <summary>
         /// The generic O lets a caller pass any argument type, but the result is always typed as T,

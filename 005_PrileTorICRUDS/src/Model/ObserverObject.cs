@@ -264,6 +264,7 @@ namespace PrileTor.ICRUDS.Model
                 OnPropertyChanging("Processing");
                 m_Processing = value;
                 OnPropertyChanged("Processing");
+                OnPropertyChanged("Normal");
             }
         }
 
@@ -295,8 +296,8 @@ namespace PrileTor.ICRUDS.Model
         }
         public bool Normal
         {
-            // Read-only inverse of Processing, computed on each read. The Processing setter
-            // announces only the Processing name.
+            // Read-only inverse of Processing, computed on each read; the Processing setter
+            // announces it too.
             get { return !m_Processing; }
         }
         /// <summary>
@@ -380,7 +381,7 @@ namespace PrileTor.ICRUDS.Model
         /// <summary>
         /// Status observable property
         /// </summary>
-        protected string Status
+        public string Status
         {
             get { return m_Status; }
             set

@@ -149,55 +149,60 @@ namespace PrileTor.ICRUDS.Processor
 
         public T MethodContent(T contentObject, String target)
         {
+            // Works only when the controller is a WCFCRUDController<T>. Any other controller
+            // throws InvalidCastException here, before the view model is set busy. The same
+            // applies to the four methods below.
+            WCFCRUDController<T> wcfController = (WCFCRUDController<T>)(object)m_CRUDController;
             m_CRUDViewModel.SetProcessing(true);
             m_CRUDViewModel.SetStatus("processing");
 
             ReportMessage(new ActionMessage() { Message = String.Format("CRUDProcessor invoking {0} method.", target) });
 
-            // Works only when the controller is a WCFCRUDController<T>. Any other controller
-            // throws InvalidCastException after processing has already been set to true, so the
-            // busy flag stays set. The same applies to the four methods below.
-            return ((WCFCRUDController<T>)(object)m_CRUDController).MethodContent(contentObject, target);
+            return wcfController.MethodContent(contentObject, target);
         }
 
         public List<T> MethodContentList(List<T> contentObjects, String target)
         {
+            WCFCRUDController<T> wcfController = (WCFCRUDController<T>)(object)m_CRUDController;
             m_CRUDViewModel.SetProcessing(true);
             m_CRUDViewModel.SetStatus("processing");
 
             ReportMessage(new ActionMessage() { Message = String.Format("CRUDProcessor invoking {0} method.", target) });
 
-            return ((WCFCRUDController<T>)(object)m_CRUDController).MethodContentList(contentObjects, target);
+            return wcfController.MethodContentList(contentObjects, target);
         }
 
         public T MethodSearch(SearchInput searchInputObject, String target)
         {
+            WCFCRUDController<T> wcfController = (WCFCRUDController<T>)(object)m_CRUDController;
             m_CRUDViewModel.SetProcessing(true);
             m_CRUDViewModel.SetStatus("processing");
 
             ReportMessage(new ActionMessage() { Message = String.Format("CRUDProcessor invoking {0} method.", target) });
 
-            return ((WCFCRUDController<T>)(object)m_CRUDController).MethodSearch(searchInputObject, target);
+            return wcfController.MethodSearch(searchInputObject, target);
         }
 
         public List<T> MethodSearchList(SearchInput searchInputObject, String target)
         {
+            WCFCRUDController<T> wcfController = (WCFCRUDController<T>)(object)m_CRUDController;
             m_CRUDViewModel.SetProcessing(true);
             m_CRUDViewModel.SetStatus("processing");
 
             ReportMessage(new ActionMessage() { Message = String.Format("CRUDProcessor invoking {0} method.", target) });
 
-            return ((WCFCRUDController<T>)(object)m_CRUDController).MethodSearchList(searchInputObject, target);
+            return wcfController.MethodSearchList(searchInputObject, target);
         }
 
         public object MethodSearchObject(SearchInput searchInputObject, String target)
         {
+            WCFCRUDController<T> wcfController = (WCFCRUDController<T>)(object)m_CRUDController;
             m_CRUDViewModel.SetProcessing(true);
             m_CRUDViewModel.SetStatus("processing");
 
             ReportMessage(new ActionMessage() { Message = String.Format("CRUDProcessor invoking {0} method.", target) });
 
-            return ((WCFCRUDController<T>)(object)m_CRUDController).MethodSearchObject(searchInputObject, target);
+            return wcfController.MethodSearchObject(searchInputObject, target);
         }
 
         private void M_CRUDController_OnMessage(object parameter)
