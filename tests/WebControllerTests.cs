@@ -23,8 +23,9 @@ namespace PrileTor.Tests
 
         public void Dispose()
         {
-            foreach (string name in new[] { "up.txt", "new.txt", "a.txt" })
-                File.Delete(Path.Combine(uploads, name));
+            foreach (string name in new[] { "up.txt", "UP.TXT", "new.txt", "a.txt" })
+                foreach (string file in Directory.GetFiles(uploads, "*_" + name))
+                    File.Delete(file);
         }
 
         private JObject Send(string path, string json = null, string target = null, HttpContent content = null, string token = null, string cookie = null)
@@ -141,19 +142,24 @@ namespace PrileTor.Tests
         }
 
         [Fact]
-        public void UploadStoresAnAllowedFileAndCallsSaveFileRecord()
+        public void UploadStoresAnAllowedFileUnderItsOwnNameAndCallsSaveFileRecord()
         {
             int id = CreateItem("file");
-            Assert.Equal("up.txt", (string)Send("items/upload", content: Form("up.txt", 10, "key", id.ToString()))["content"]);
-            Assert.Equal("up.txt", (string)Send("items/read/" + id)["content"]["FileName"]);
+            string stored = (string)Send("items/upload", content: Form("up.txt", 10, "key", id.ToString()))["content"];
+            Assert.EndsWith("_up.txt", stored);
+            Assert.Equal(stored, (string)Send("items/read/" + id)["content"]["FileName"]);
+            string again = (string)Send("items/upload", content: Form("up.txt", 5, "key", CreateItem("other").ToString()))["content"];
+            Assert.NotEqual(stored, again);
+            Assert.Equal(10, new FileInfo(Path.Combine(uploads, stored)).Length);
+            Assert.EndsWith("_UP.TXT", (string)Send("items/upload", content: Form("UP.TXT", 10, "key", id.ToString()))["content"]);
         }
 
         [Fact]
-        public void UploadRefusesAFileTooBigAndSkipsAnExtensionNotAllowed()
+        public void UploadRefusesAFileTooBigOrOfAnExtensionNotAllowed()
         {
             int id = CreateItem("file");
             Assert.Equal("big.txt file size exceeded limit.", (string)Send("items/upload", content: Form("big.txt", 2000, "key", id.ToString()))["errors"].Single()["defaultMessage"]);
-            Assert.Equal(JTokenType.Null, Send("items/upload", content: Form("run.exe", 10, "key", id.ToString()))["content"].Type);
+            Assert.Equal("run.exe file type is not allowed.", (string)Send("items/upload", content: Form("run.exe", 10, "key", id.ToString()))["errors"].Single()["defaultMessage"]);
             Assert.Equal(JTokenType.Null, Send("items/read/" + id)["content"]["FileName"].Type);
         }
 
@@ -161,7 +167,7 @@ namespace PrileTor.Tests
         public void FileContentActionsValidateAndSave()
         {
             var created = Send("items/createfilecontent", content: Form("new.txt", 10, "Name", "doc"));
-            Assert.Equal("new.txt", (string)created["content"]["FileName"]);
+            Assert.EndsWith("_new.txt", (string)created["content"]["FileName"]);
             int id = (int)created["content"]["Id"];
             Assert.Equal("doc2", (string)Send("items/updatefilecontent", content: Form("new.txt", 10, "Id", id.ToString(), "Name", "doc2"))["content"]["Name"]);
             Assert.Equal("Name", (string)Send("items/createfilecontent", content: Form("new.txt", 10, "Name", ""))["errors"].First()["field"]);
@@ -183,7 +189,7 @@ namespace PrileTor.Tests
                 string cookie = response.Headers.GetValues("Set-Cookie").First(c => c.StartsWith("__RequestVerificationToken")).Split(';')[0];
                 Assert.Equal("kept", (string)Send("secureitems/update", new JObject { ["Id"] = id, ["Name"] = "kept" }.ToString(), token: token, cookie: cookie)["content"]["Name"]);
                 int stored = (int)Send("secureitems/createfilecontent", content: Form("a.txt", 1, "Name", "doc"), token: token, cookie: cookie)["content"]["Id"];
-                Assert.Equal("a.txt", (string)Send("secureitems/read/" + stored)["content"]["FileName"]);
+                Assert.EndsWith("_a.txt", (string)Send("secureitems/read/" + stored)["content"]["FileName"]);
             }
         }
     }

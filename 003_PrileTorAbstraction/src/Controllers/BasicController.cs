@@ -91,9 +91,9 @@ namespace PrileTor.Abstraction.Controllers
                     {
 
                         maxFileSizeInKb = int.Parse(fileSizeInKb);
-                    }catch(Exception e)
+                    }catch(Exception)
                     {
-                        throw e;
+                        // an absent or unreadable setting keeps the default
                     }
                     if (fileSize <= (1024 * maxFileSizeInKb))
                     {
@@ -101,19 +101,22 @@ namespace PrileTor.Abstraction.Controllers
                         try
                         {
                             allowedExtensions = ConfigurationManager.AppSettings["AllowedExtensions"].Split(',');
-                        }catch(Exception e)
+                        }catch(Exception)
                         {
-                            throw e;
+                            // an absent setting keeps the default
                         }
                         string fileExtension = System.IO.Path.GetExtension(hpf.FileName);
-                        if (allowedExtensions.Contains(fileExtension))
+                        if (allowedExtensions.Contains(fileExtension, StringComparer.OrdinalIgnoreCase))
                         {
-                            string safeFileName = System.IO.Path.GetFileName(hpf.FileName);
+                            string safeFileName = Guid.NewGuid().ToString("N") + "_" + System.IO.Path.GetFileName(hpf.FileName);
                             var fileName = System.IO.Path.Combine(Server.MapPath(GetUploadFolderPath()), safeFileName);
                             hpf.SaveAs(fileName);
                             return safeFileName;
                         }
-                        
+                        else
+                        {
+                            throw new Exception(string.Format("{0} file type is not allowed.", hpf.FileName));
+                        }
                     }
                     else
                     {
