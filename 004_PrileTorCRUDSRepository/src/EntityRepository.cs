@@ -71,6 +71,13 @@ namespace PrileTor.CRUDS.Repository
         /// </summary>
         protected virtual IOrderedQueryable<T> SortRecords(IQueryable<T> query, SearchInput queryObject = null)
         {
+            return SortByKey(context, query);
+        }
+        /// <summary>
+        /// Orders the query by the key members that the context's model gives T.
+        /// </summary>
+        public static IOrderedQueryable<T> SortByKey(DbContext context, IQueryable<T> query)
+        {
             ParameterExpression record = Expression.Parameter(typeof(T));
             Expression sorted = query.Expression;
             foreach (EdmMember key in ((IObjectContextAdapter)context).ObjectContext.CreateObjectSet<T>().EntitySet.ElementType.KeyMembers)

@@ -5,8 +5,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
 using System.Data.Entity;
-using System.Data.Entity.Core.Metadata.Edm;
-using System.Data.Entity.Infrastructure;
 
 namespace PrileTor.CRUDS.Repository.Standard
 {
@@ -124,14 +122,7 @@ namespace PrileTor.CRUDS.Repository.Standard
 		/// </summary>
 		protected virtual IOrderedQueryable<T> SortRecords(IQueryable<T> query, SearchInput queryObject = null)
 		{
-			ParameterExpression record = Expression.Parameter(typeof(T));
-			Expression sorted = query.Expression;
-			foreach (EdmMember key in ((IObjectContextAdapter)context).ObjectContext.CreateObjectSet<T>().EntitySet.ElementType.KeyMembers)
-			{
-				LambdaExpression keyValue = Expression.Lambda(Expression.Property(record, key.Name), record);
-				sorted = Expression.Call(typeof(Queryable), sorted == query.Expression ? "OrderBy" : "ThenBy", new[] { typeof(T), keyValue.ReturnType }, sorted, Expression.Quote(keyValue));
-			}
-			return (IOrderedQueryable<T>)query.Provider.CreateQuery<T>(sorted);
+			return PrileTor.CRUDS.Repository.EntityRepository<T>.SortByKey(context, query);
 		}
 
 		protected virtual IQueryable<T> QueryAllRecords(IQueryable<T> query)
