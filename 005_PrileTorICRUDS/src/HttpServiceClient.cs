@@ -38,12 +38,10 @@ namespace PrileTor.ICRUDS
                 {
                     m_HttpClient = new HttpClient();
                     m_HttpClient.BaseAddress = new Uri(GetBaseAddress);
-                    // Inside this block the property is re-entered, but m_HttpClient is already
-                    // set, so no second instance is created.
-                    HttpClient.DefaultRequestHeaders.Accept.Clear();
-                    HttpClient.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
+                    m_HttpClient.DefaultRequestHeaders.Accept.Clear();
+                    m_HttpClient.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
                     // Two minutes, which replaces the HttpClient default of 100 seconds.
-                    HttpClient.Timeout = new TimeSpan(0, 2, 0);
+                    m_HttpClient.Timeout = new TimeSpan(0, 2, 0);
                 }
                 return m_HttpClient;
             }
@@ -89,7 +87,7 @@ namespace PrileTor.ICRUDS
             // surface wrapped in an AggregateException rather than the HttpRequestException thrown
             // below.
             var httpResponse = HttpClient.PostAsync(
-                  new Uri($"{GetServiceAddress}{"create"}"), new StringContent(contentObject, Encoding.UTF8, "application/json")).Result;
+                  new Uri($"{GetServiceAddress}create"), new StringContent(contentObject, Encoding.UTF8, "application/json")).Result;
             // Only 200 counts as success; 201, 204 and other 2xx codes take the error path.
             if (httpResponse.StatusCode == System.Net.HttpStatusCode.OK)
             {
@@ -116,7 +114,7 @@ namespace PrileTor.ICRUDS
         {
             ReportMessage(new ActionMessage { MethodType = MethodType.Read, Message = $"HttpServiceClient reading ({id.ToString()}) content object." });
             var httpResponse = HttpClient.GetAsync(
-                  new Uri($"{GetServiceAddress}{"read"}/{ id}")).Result;
+                  new Uri($"{GetServiceAddress}read/{id}")).Result;
             if (httpResponse.StatusCode == System.Net.HttpStatusCode.OK)
             {
                 ReportMessage(new ActionMessage { MethodType = MethodType.Read, Message = $"HttpServiceClient reading ({id.ToString()}) content object ok." });
@@ -139,7 +137,7 @@ namespace PrileTor.ICRUDS
         {
             ReportMessage(new ActionMessage { MethodType = MethodType.Update, Message = $"HttpServiceClient updating content object." });
             var httpResponse = HttpClient.PostAsync(
-                  new Uri($"{GetServiceAddress}{"update"}"), new StringContent(contentObject, Encoding.UTF8, "application/json")).Result;
+                  new Uri($"{GetServiceAddress}update"), new StringContent(contentObject, Encoding.UTF8, "application/json")).Result;
             if (httpResponse.StatusCode == System.Net.HttpStatusCode.OK)
             {
                 ReportMessage(new ActionMessage { MethodType = MethodType.Update, Message = $"HttpServiceClient updating content object ok." });
@@ -161,7 +159,7 @@ namespace PrileTor.ICRUDS
         {
             ReportMessage(new ActionMessage { MethodType = MethodType.Delete, Message = $"HttpServiceClient deleting content object." });
             var httpResponse = HttpClient.PostAsync(
-                  new Uri($"{GetServiceAddress}{"delete"}"), new StringContent(contentObject, Encoding.UTF8, "application/json")).Result;
+                  new Uri($"{GetServiceAddress}delete"), new StringContent(contentObject, Encoding.UTF8, "application/json")).Result;
             if (httpResponse.StatusCode == System.Net.HttpStatusCode.OK)
             {
                 ReportMessage(new ActionMessage { MethodType = MethodType.Delete, Message = $"HttpServiceClient deleting content object ok." });
@@ -183,7 +181,7 @@ namespace PrileTor.ICRUDS
         {
             ReportMessage(new ActionMessage { MethodType = MethodType.List, Message = $"HttpServiceClient listing content objects." });
             var httpResponse = HttpClient.PostAsync(
-                  new Uri($"{GetServiceAddress}{"list"}"), new StringContent(queryObject, Encoding.UTF8, "application/json")).Result;
+                  new Uri($"{GetServiceAddress}list"), new StringContent(queryObject, Encoding.UTF8, "application/json")).Result;
             if (httpResponse.StatusCode == System.Net.HttpStatusCode.OK)
             {
                 ReportMessage(new ActionMessage { MethodType = MethodType.List, Message = $"HttpServiceClient listing content objects ok." });

@@ -280,10 +280,10 @@ namespace PrileTor.ICRUDS
             CRUDContentDelegate method = (CRUDContentDelegate)iResult.AsyncState;
             try
             {
-                var updatedObject = method.EndInvoke(iResult);
+                var deletedObject = method.EndInvoke(iResult);
                 ReportMessage(new ActionMessage { Message = $"Deleted successfully.", MethodType = MethodType.DeleteCallBack });
                 // Delivers the object returned by Delete under the DeleteAsync type.
-                ReportContentObject(updatedObject, new MethodEventArgs { MethodType = MethodType.DeleteAsync });
+                ReportContentObject(deletedObject, new MethodEventArgs { MethodType = MethodType.DeleteAsync });
             }
             catch (Exception ex)
             {

@@ -248,7 +248,7 @@ namespace PrileTor.ICRUDS.Controller
         /// <returns>Content object</returns>
         public override T Create(T contentObject)
         {
-            ReportMessage(new ActionMessage() { MethodType = MethodType.Create, Message = string.Format("HttpClientController creating content object.") });
+            ReportMessage(new ActionMessage() { MethodType = MethodType.Create, Message = "HttpClientController creating content object." });
             return GetCRUDSObjectResponse(
                 HttpServiceClient.Create(GetJSONContent(contentObject)));
         }
@@ -272,7 +272,7 @@ namespace PrileTor.ICRUDS.Controller
         /// <returns>Content object</returns>
         public override T Update(T contentObject)
         {
-            ReportMessage(new ActionMessage() { MethodType = MethodType.Update, Message = string.Format("HttpClientController updating content object.") });
+            ReportMessage(new ActionMessage() { MethodType = MethodType.Update, Message = "HttpClientController updating content object." });
             return GetCRUDSObjectResponse(
                 HttpServiceClient.Update(GetJSONContent(contentObject)));
         }
@@ -283,7 +283,7 @@ namespace PrileTor.ICRUDS.Controller
         /// <returns>Content object</returns>
         public override T Delete(T contentObject)
         {
-            ReportMessage(new ActionMessage() { MethodType = MethodType.Delete, Message = string.Format("HttpClientController deleting content object.") });
+            ReportMessage(new ActionMessage() { MethodType = MethodType.Delete, Message = "HttpClientController deleting content object." });
             return GetCRUDSObjectResponse(
                 HttpServiceClient.Delete(GetJSONContent(contentObject)));
         }
@@ -294,7 +294,7 @@ namespace PrileTor.ICRUDS.Controller
         /// <returns>Contents object list</returns>
         public override List<T> List(SearchInput searchInput)
         {
-            ReportMessage(new ActionMessage() { MethodType = MethodType.List, Message = string.Format("HttpClientController listing content objects.") });
+            ReportMessage(new ActionMessage() { MethodType = MethodType.List, Message = "HttpClientController listing content objects." });
             // List replies are parsed as the list envelope and only contents is returned. A reply
             // that deserializes to null throws when contents is read.
             CRUDSContentListResponse<T> responseObject =

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Text;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.Text;
@@ -320,16 +319,16 @@ namespace PrileTor.ICRUDS.Controller {
                     // Every binding uses streamed transfer, so message bodies are not buffered
                     // whole in memory. The contract operations must be compatible with streaming.
                     securedNetTcpBinding.TransferMode = TransferMode.Streamed;
-                    // 2147483647 is Int32.MaxValue, which lifts the default receive size limit so
-                    // that large lists and content objects can arrive.
-                    securedNetTcpBinding.MaxReceivedMessageSize = 2147483647;
+                    // int.MaxValue lifts the default receive size limit so that large lists and
+                    // content objects can arrive.
+                    securedNetTcpBinding.MaxReceivedMessageSize = int.MaxValue;
                     return securedNetTcpBinding;
                 }
                 else {
                     NetTcpBinding unsecuredNetTcpBinding = new NetTcpBinding(SecurityMode.None);
                     unsecuredNetTcpBinding.Namespace = "http://services.example/cruds/";
                     unsecuredNetTcpBinding.TransferMode = TransferMode.Streamed;
-                    unsecuredNetTcpBinding.MaxReceivedMessageSize = 2147483647;
+                    unsecuredNetTcpBinding.MaxReceivedMessageSize = int.MaxValue;
                     return unsecuredNetTcpBinding;
                 }
             }
@@ -346,7 +345,7 @@ namespace PrileTor.ICRUDS.Controller {
                     // their default binary encoding.
                     securedBasicHttpBinding.TextEncoding = Encoding.UTF8;
                     securedBasicHttpBinding.TransferMode = TransferMode.Streamed;
-                    securedBasicHttpBinding.MaxReceivedMessageSize = 2147483647;
+                    securedBasicHttpBinding.MaxReceivedMessageSize = int.MaxValue;
                     return securedBasicHttpBinding;
                 }
                 else {
@@ -354,7 +353,7 @@ namespace PrileTor.ICRUDS.Controller {
                     unsecuredBasicHttpBinding.Namespace = "http://services.example/cruds/";
                     unsecuredBasicHttpBinding.TextEncoding = Encoding.UTF8;
                     unsecuredBasicHttpBinding.TransferMode = TransferMode.Streamed;
-                    unsecuredBasicHttpBinding.MaxReceivedMessageSize = 2147483647;
+                    unsecuredBasicHttpBinding.MaxReceivedMessageSize = int.MaxValue;
                     return unsecuredBasicHttpBinding;
                 }
             }
@@ -466,7 +465,7 @@ namespace PrileTor.ICRUDS.Controller {
             // The order of the checks matters, because Asynchronous wins over
             // AsynchronousInvocation. The constructors leave at most one of the two flags set.
             if (Asynchronous) {
-                ReportMessage(new ActionMessage() { MethodType = MethodType.BeginCreate, Message = string.Format("WCFServiceController asynchronously creating content object.") });
+                ReportMessage(new ActionMessage() { MethodType = MethodType.BeginCreate, Message = "WCFServiceController asynchronously creating content object." });
                 GetServiceClient().BeginCreate(contentObject, CreateCallback, null);
                 // In the asynchronous modes the method returns null at once. The created object
                 // arrives later through ReportContentObject, or an error arrives through
@@ -474,12 +473,12 @@ namespace PrileTor.ICRUDS.Controller {
                 return null;
             }
             else if (AsynchronousInvocation) {
-                ReportMessage(new ActionMessage() { MethodType = MethodType.CreateAsync, Message = string.Format("WCFServiceController asynchronously creating content object using local delegates.") });
+                ReportMessage(new ActionMessage() { MethodType = MethodType.CreateAsync, Message = "WCFServiceController asynchronously creating content object using local delegates." });
                 GetServiceClient().CreateAsync(contentObject);
                 return null;
             }
             else {
-                ReportMessage(new ActionMessage() { MethodType = MethodType.Create, Message = string.Format("WCFServiceController creating content object.") });
+                ReportMessage(new ActionMessage() { MethodType = MethodType.Create, Message = "WCFServiceController creating content object." });
                 return GetServiceClient().Create(contentObject);
             }
         }
@@ -546,17 +545,17 @@ namespace PrileTor.ICRUDS.Controller {
         /// <returns></returns>
         public override T Update(T contentObject) {
             if (Asynchronous) {
-                ReportMessage(new ActionMessage() { MethodType = MethodType.BeginUpdate, Message = string.Format("WCFServiceController asynchronously updating content object.") });
+                ReportMessage(new ActionMessage() { MethodType = MethodType.BeginUpdate, Message = "WCFServiceController asynchronously updating content object." });
                 GetServiceClient().BeginUpdate(contentObject, UpdateCallback, null);
                 return null;
             }
             else if (AsynchronousInvocation) {
-                ReportMessage(new ActionMessage() { MethodType = MethodType.UpdateAsync, Message = string.Format("WCFServiceController asynchronously updating content object using local delegates.") });
+                ReportMessage(new ActionMessage() { MethodType = MethodType.UpdateAsync, Message = "WCFServiceController asynchronously updating content object using local delegates." });
                 GetServiceClient().UpdateAsync(contentObject);
                 return null;
             }
             else {
-                ReportMessage(new ActionMessage() { MethodType = MethodType.Update, Message = string.Format("WCFServiceController updating content object.") });
+                ReportMessage(new ActionMessage() { MethodType = MethodType.Update, Message = "WCFServiceController updating content object." });
                 return GetServiceClient().Update(contentObject);
             }
         }
@@ -580,17 +579,17 @@ namespace PrileTor.ICRUDS.Controller {
         /// <returns></returns>
         public override T Delete(T contentObject) {
             if (Asynchronous) {
-                ReportMessage(new ActionMessage() { MethodType = MethodType.BeginDelete, Message = string.Format("WCFServiceController asynchronously deleting content object.") });
+                ReportMessage(new ActionMessage() { MethodType = MethodType.BeginDelete, Message = "WCFServiceController asynchronously deleting content object." });
                 GetServiceClient().BeginDelete(contentObject, DeleteCallback, null);
                 return null;
             }
             else if (AsynchronousInvocation) {
-                ReportMessage(new ActionMessage() { MethodType = MethodType.DeleteAsync, Message = string.Format("WCFServiceController asynchronously deleting content object using local delegates.") });
+                ReportMessage(new ActionMessage() { MethodType = MethodType.DeleteAsync, Message = "WCFServiceController asynchronously deleting content object using local delegates." });
                 GetServiceClient().DeleteAsync(contentObject);
                 return null;
             }
             else {
-                ReportMessage(new ActionMessage() { MethodType = MethodType.Delete, Message = string.Format("WCFServiceController deleting content object.") });
+                ReportMessage(new ActionMessage() { MethodType = MethodType.Delete, Message = "WCFServiceController deleting content object." });
                 return GetServiceClient().Delete(contentObject);
             }
         }
@@ -614,19 +613,19 @@ namespace PrileTor.ICRUDS.Controller {
         /// <returns></returns>
         public override List<T> List(SearchInput searchInput) {
             if (Asynchronous) {
-                ReportMessage(new ActionMessage() { MethodType = MethodType.BeginList, Message = string.Format("WCFServiceController asynchronously listing content objects.") });
+                ReportMessage(new ActionMessage() { MethodType = MethodType.BeginList, Message = "WCFServiceController asynchronously listing content objects." });
                 // The search input travels in the async state, so the callback can report which
                 // query a list or error belongs to.
                 GetServiceClient().BeginList(searchInput, ListCallback, new MethodStateObject() { SearchInput = searchInput });
                 return null;
             }
             else if (AsynchronousInvocation) {
-                ReportMessage(new ActionMessage() { MethodType = MethodType.ListAsync, Message = string.Format("WCFServiceController asynchronously listing content objects using local delegates.") });
+                ReportMessage(new ActionMessage() { MethodType = MethodType.ListAsync, Message = "WCFServiceController asynchronously listing content objects using local delegates." });
                 GetServiceClient().ListAsync(searchInput);
                 return null;
             }
             else {
-                ReportMessage(new ActionMessage() { MethodType = MethodType.List, Message = string.Format("WCFServiceController listing content objects.") });
+                ReportMessage(new ActionMessage() { MethodType = MethodType.List, Message = "WCFServiceController listing content objects." });
                 return GetServiceClient().List(searchInput);
             }
         }
@@ -738,19 +737,19 @@ namespace PrileTor.ICRUDS.Controller {
         /// <returns></returns>
         public override T MethodContent(T contentObject, string target) {
             if (Asynchronous) {
-                ReportMessage(new ActionMessage() { MethodType = MethodType.BeginMethodContent, Message = string.Format("WCFServiceController asynchronously invoke remote target method with content object.") });
+                ReportMessage(new ActionMessage() { MethodType = MethodType.BeginMethodContent, Message = "WCFServiceController asynchronously invoke remote target method with content object." });
                 // The async state carries only the target. The callback reports the returned T
                 // through ReportContentObject.
                 GetServiceClient().BeginMethodContent(contentObject, target, MethodContentCallback, new MethodStateObject() { MethodInput = new MethodInput() { Target = target } });
                 return null;
             }
             else if (AsynchronousInvocation) {
-                ReportMessage(new ActionMessage() { MethodType = MethodType.MethodContentAsync, Message = string.Format("WCFServiceController asynchronously invoke remote target method with content object using local delegates.") });
+                ReportMessage(new ActionMessage() { MethodType = MethodType.MethodContentAsync, Message = "WCFServiceController asynchronously invoke remote target method with content object using local delegates." });
                 GetServiceClient().MethodContentAsync(contentObject, target);
                 return null;
             }
             else {
-                ReportMessage(new ActionMessage() { MethodType = MethodType.MethodContent, Message = string.Format("WCFServiceController synchronously invoke remote target method with content object.") });
+                ReportMessage(new ActionMessage() { MethodType = MethodType.MethodContent, Message = "WCFServiceController synchronously invoke remote target method with content object." });
                 return GetServiceClient().MethodContent(contentObject, target);
             }
         }
@@ -778,19 +777,19 @@ namespace PrileTor.ICRUDS.Controller {
         /// <returns></returns>
         public override List<T> MethodContentList(List<T> contentObjects, string target) {
             if (Asynchronous) {
-                ReportMessage(new ActionMessage() { MethodType = MethodType.BeginMethodContentList, Message = string.Format("WCFServiceController asynchronously invoke target method with list of content objects.") });
+                ReportMessage(new ActionMessage() { MethodType = MethodType.BeginMethodContentList, Message = "WCFServiceController asynchronously invoke target method with list of content objects." });
                 // The list argument goes to the client as given. Results come back through
                 // ReportContentObjectList in MethodContentListCallback.
                 GetServiceClient().BeginMethodContentList(contentObjects, target, MethodContentListCallback, new MethodStateObject() { MethodInput = new MethodInput() { Target = target } });
                 return null;
             }
             else if (AsynchronousInvocation) {
-                ReportMessage(new ActionMessage() { MethodType = MethodType.MethodContentListAsync, Message = string.Format("WCFServiceController asynchronously invoke target method with list of content objects using local delegates.") });
+                ReportMessage(new ActionMessage() { MethodType = MethodType.MethodContentListAsync, Message = "WCFServiceController asynchronously invoke target method with list of content objects using local delegates." });
                 GetServiceClient().MethodContentListAsync(contentObjects, target);
                 return null;
             }
             else {
-                ReportMessage(new ActionMessage() { MethodType = MethodType.MethodContentList, Message = string.Format("WCFServiceController synchronously invoke target method with list of content objects.") });
+                ReportMessage(new ActionMessage() { MethodType = MethodType.MethodContentList, Message = "WCFServiceController synchronously invoke target method with list of content objects." });
                 return GetServiceClient().MethodContentList(contentObjects, target);
             }
         }
@@ -816,19 +815,19 @@ namespace PrileTor.ICRUDS.Controller {
         /// <returns></returns>
         public override T MethodSearch(SearchInput searchInputObject, string target) {
             if (Asynchronous) {
-                ReportMessage(new ActionMessage() { MethodType = MethodType.BeginMethodSearch, Message = string.Format("WCFServiceController asynchronously invoke remote target method with search input object.") });
+                ReportMessage(new ActionMessage() { MethodType = MethodType.BeginMethodSearch, Message = "WCFServiceController asynchronously invoke remote target method with search input object." });
                 // Both the search input and the target are stored in the state, so the callback
                 // event carries both.
                 GetServiceClient().BeginMethodSearch(searchInputObject, target, MethodSearchCallback, new MethodStateObject() { SearchInput = searchInputObject, MethodInput = new MethodInput() { Target = target } });
                 return null;
             }
             else if (AsynchronousInvocation) {
-                ReportMessage(new ActionMessage() { MethodType = MethodType.MethodSearchAsync, Message = string.Format("WCFServiceController asynchronously invoke remote target method with search input object using local delegates.") });
+                ReportMessage(new ActionMessage() { MethodType = MethodType.MethodSearchAsync, Message = "WCFServiceController asynchronously invoke remote target method with search input object using local delegates." });
                 GetServiceClient().MethodSearchAsync(searchInputObject, target);
                 return null;
             }
             else {
-                ReportMessage(new ActionMessage() { MethodType = MethodType.MethodSearch, Message = string.Format("WCFServiceController synchronously invoke remote target method with search input object.") });
+                ReportMessage(new ActionMessage() { MethodType = MethodType.MethodSearch, Message = "WCFServiceController synchronously invoke remote target method with search input object." });
                 return GetServiceClient().MethodSearch(searchInputObject, target);
             }
         }
@@ -858,19 +857,19 @@ namespace PrileTor.ICRUDS.Controller {
         /// <returns></returns>
         public override List<T> MethodSearchList(SearchInput searchInputObject, string target) {
             if (Asynchronous) {
-                ReportMessage(new ActionMessage() { MethodType = MethodType.BeginMethodSearchList, Message = string.Format("WCFServiceController asynchronously invoke target method with search input object.") });
+                ReportMessage(new ActionMessage() { MethodType = MethodType.BeginMethodSearchList, Message = "WCFServiceController asynchronously invoke target method with search input object." });
                 // The search input and the target are stored so that list results and errors can
                 // be matched to their request.
                 GetServiceClient().BeginMethodSearchList(searchInputObject, target, MethodSearchListCallback, new MethodStateObject() { SearchInput = searchInputObject, MethodInput = new MethodInput() { Target = target } });
                 return null;
             }
             else if (AsynchronousInvocation) {
-                ReportMessage(new ActionMessage() { MethodType = MethodType.MethodSearchListAsync, Message = string.Format("WCFServiceController asynchronously invoke target method with search input object using local delegates.") });
+                ReportMessage(new ActionMessage() { MethodType = MethodType.MethodSearchListAsync, Message = "WCFServiceController asynchronously invoke target method with search input object using local delegates." });
                 GetServiceClient().MethodSearchListAsync(searchInputObject, target);
                 return null;
             }
             else {
-                ReportMessage(new ActionMessage() { MethodType = MethodType.MethodSearchList, Message = string.Format("WCFServiceController synchronously invoke target method with search input object.") });
+                ReportMessage(new ActionMessage() { MethodType = MethodType.MethodSearchList, Message = "WCFServiceController synchronously invoke target method with search input object." });
                 return GetServiceClient().MethodSearchList(searchInputObject, target);
             }
         }
@@ -898,19 +897,19 @@ namespace PrileTor.ICRUDS.Controller {
         /// <returns></returns>
         public override object MethodSearchObject(SearchInput searchInputObject, string target) {
             if (Asynchronous) {
-                ReportMessage(new ActionMessage() { MethodType = MethodType.BeginMethodSearchObject, Message = string.Format("WCFServiceController asynchronously invoke remote target method with search input object.") });
+                ReportMessage(new ActionMessage() { MethodType = MethodType.BeginMethodSearchObject, Message = "WCFServiceController asynchronously invoke remote target method with search input object." });
                 // The search input and the target are carried in the state. The untyped result is
                 // reported through ReportObject.
                 GetServiceClient().BeginMethodSearchObject(searchInputObject, target, MethodSearchObjectCallback, new MethodStateObject() { SearchInput = searchInputObject, MethodInput = new MethodInput() { Target = target } });
                 return null;
             }
             else if (AsynchronousInvocation) {
-                ReportMessage(new ActionMessage() { MethodType = MethodType.MethodSearchObjectAsync, Message = string.Format("WCFServiceController asynchronously invoke remote target method with search input object using local delegates.") });
+                ReportMessage(new ActionMessage() { MethodType = MethodType.MethodSearchObjectAsync, Message = "WCFServiceController asynchronously invoke remote target method with search input object using local delegates." });
                 GetServiceClient().MethodSearchObjectAsync(searchInputObject, target);
                 return null;
             }
             else {
-                ReportMessage(new ActionMessage() { MethodType = MethodType.MethodSearchObject, Message = string.Format("WCFServiceController synchronously invoke remote target method with search input object.") });
+                ReportMessage(new ActionMessage() { MethodType = MethodType.MethodSearchObject, Message = "WCFServiceController synchronously invoke remote target method with search input object." });
                 return GetServiceClient().MethodSearchObject(searchInputObject, target);
             }
         }

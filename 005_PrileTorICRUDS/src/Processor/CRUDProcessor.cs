@@ -152,7 +152,7 @@ namespace PrileTor.ICRUDS.Processor
             // Works only when the controller is a WCFCRUDController<T>. Any other controller
             // throws InvalidCastException here, before the view model is set busy. The same
             // applies to the four methods below.
-            WCFCRUDController<T> wcfController = (WCFCRUDController<T>)(object)m_CRUDController;
+            WCFCRUDController<T> wcfController = (WCFCRUDController<T>)m_CRUDController;
             m_CRUDViewModel.SetProcessing(true);
             m_CRUDViewModel.SetStatus("processing");
 
@@ -163,7 +163,7 @@ namespace PrileTor.ICRUDS.Processor
 
         public List<T> MethodContentList(List<T> contentObjects, String target)
         {
-            WCFCRUDController<T> wcfController = (WCFCRUDController<T>)(object)m_CRUDController;
+            WCFCRUDController<T> wcfController = (WCFCRUDController<T>)m_CRUDController;
             m_CRUDViewModel.SetProcessing(true);
             m_CRUDViewModel.SetStatus("processing");
 
@@ -174,7 +174,7 @@ namespace PrileTor.ICRUDS.Processor
 
         public T MethodSearch(SearchInput searchInputObject, String target)
         {
-            WCFCRUDController<T> wcfController = (WCFCRUDController<T>)(object)m_CRUDController;
+            WCFCRUDController<T> wcfController = (WCFCRUDController<T>)m_CRUDController;
             m_CRUDViewModel.SetProcessing(true);
             m_CRUDViewModel.SetStatus("processing");
 
@@ -185,7 +185,7 @@ namespace PrileTor.ICRUDS.Processor
 
         public List<T> MethodSearchList(SearchInput searchInputObject, String target)
         {
-            WCFCRUDController<T> wcfController = (WCFCRUDController<T>)(object)m_CRUDController;
+            WCFCRUDController<T> wcfController = (WCFCRUDController<T>)m_CRUDController;
             m_CRUDViewModel.SetProcessing(true);
             m_CRUDViewModel.SetStatus("processing");
 
@@ -196,7 +196,7 @@ namespace PrileTor.ICRUDS.Processor
 
         public object MethodSearchObject(SearchInput searchInputObject, String target)
         {
-            WCFCRUDController<T> wcfController = (WCFCRUDController<T>)(object)m_CRUDController;
+            WCFCRUDController<T> wcfController = (WCFCRUDController<T>)m_CRUDController;
             m_CRUDViewModel.SetProcessing(true);
             m_CRUDViewModel.SetStatus("processing");
 
