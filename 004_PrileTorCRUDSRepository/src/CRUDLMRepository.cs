@@ -71,7 +71,7 @@ namespace PrileTor.CRUDS.Repository
         }
         public virtual object MethodSearchObject(SearchInput inputObject, string target)
         {
-            return this.MethodSearchObject(inputObject,new MethodInput { Target = target });
+            return this.CRUDMethodSearchObject(inputObject,new MethodInput { Target = target });
 
         }
         //Funciones del CRUD
@@ -218,7 +218,7 @@ namespace PrileTor.CRUDS.Repository
         /// Returns the invoked result uncast, so targets like ListTotal that return an int can also
         /// be reached by name.
         /// </summary>
-        protected virtual object MethodSearchObject(SearchInput inputObject, MethodInput methodInput)
+        protected virtual object CRUDMethodSearchObject(SearchInput inputObject, MethodInput methodInput)
         {
             Type type = this.GetType();
             System.Reflection.MemberInfo info =

@@ -169,8 +169,7 @@ namespace PrileTor.CRUDS.Repository
             // commit.
             if (this.context.SaveChanges() > 0)
             {
-                res = PostCreate(res);
-                return res;
+                return PostCreate(res);
             }
             return null;
         }
@@ -202,8 +201,7 @@ namespace PrileTor.CRUDS.Repository
             context.Entry(contentObject).State = EntityState.Modified;
             if (this.context.SaveChanges() > 0)
             {
-                contentObject = PostUpdate(contentObject);
-                return contentObject;
+                return PostUpdate(contentObject);
             }
             return null;
         }
@@ -226,8 +224,7 @@ namespace PrileTor.CRUDS.Repository
             res = this.entitySet.Remove(contentObject);
             if (this.context.SaveChanges() > 0)
             {
-                res = PostDelete(res);
-                return res;
+                return PostDelete(res);
             }
             return null;
         }
