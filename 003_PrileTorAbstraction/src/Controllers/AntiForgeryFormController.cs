@@ -2,7 +2,6 @@ using System;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.Helpers;
-using System.Diagnostics.SymbolStore;
 using PrileTor.CRUDS.Repository; 
 using PrileTor.ICRUDS;
 using System.IO;

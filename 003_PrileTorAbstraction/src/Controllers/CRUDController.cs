@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.Helpers;
-using System.Diagnostics.SymbolStore;
 using PrileTor.CRUDS.Repository; 
 using PrileTor.ICRUDS;
 using System.IO;
@@ -43,14 +42,12 @@ namespace PrileTor.Abstraction.Controllers
             var errors = new List<ErrorObject>();
             foreach (var entry in modelStateErrors)
             {
-                var q = entry.Value.Errors;
-                foreach(var e in q)
+                foreach(var e in entry.Value.Errors)
                 {
                     errors.Add(new ErrorObject(entry.Key, e.ErrorMessage));
                 }
             }
-            var jr = GetContentObjectResult(contentObject, errors);
-            return jr;
+            return GetContentObjectResult(contentObject, errors);
         }
 
         protected virtual T PreCreate(T contentObject)
@@ -186,10 +183,10 @@ namespace PrileTor.Abstraction.Controllers
                     return GetContentObjectResult(contentObject, errors);
                 }
             }
-            catch (Exception ecreate)
+            catch (Exception eupdate)
             {
 
-                return GetContentObjectResultWithException(null, "exception", ecreate.Message);
+                return GetContentObjectResultWithException(null, "exception", eupdate.Message);
             }
         }
 
@@ -242,10 +239,10 @@ namespace PrileTor.Abstraction.Controllers
                     return GetContentObjectResult(contentObject, errors);
                 }
             }
-            catch (Exception ecreate)
+            catch (Exception edelete)
             {
 
-                return GetContentObjectResultWithException(null, "exception", ecreate.Message);
+                return GetContentObjectResultWithException(null, "exception", edelete.Message);
             }
         }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.Helpers;
-using System.Diagnostics.SymbolStore;
 using PrileTor.CRUDS.Repository; 
 using PrileTor.ICRUDS;
 using PrileTor.Abstraction.Results;

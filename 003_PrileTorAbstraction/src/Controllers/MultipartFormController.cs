@@ -2,7 +2,6 @@ using System;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.Helpers;
-using System.Diagnostics.SymbolStore;
 using PrileTor.CRUDS.Repository; 
 using PrileTor.ICRUDS;
 using System.Threading.Tasks;
@@ -36,7 +35,7 @@ namespace PrileTor.Abstraction.Controllers
                 return GetContentObjectResultWithException(null, string.Empty, ex.Message);
             }
             T savedContentObject = null;
-            if (TryValidateModel(contentObject) == true)
+            if (TryValidateModel(contentObject))
             {
                 savedContentObject = await SaveNewFileContent(contentObject, fileName);
                 return GetContentObjectResult(savedContentObject, null);
@@ -62,7 +61,7 @@ namespace PrileTor.Abstraction.Controllers
                 return GetContentObjectResultWithException(null, string.Empty, ex.Message);
             }
             T savedContentObject = null;
-            if (TryValidateModel(contentObject) == true)
+            if (TryValidateModel(contentObject))
             {
                 savedContentObject = await SaveExistingFileContent(contentObject, fileName);
                 return GetContentObjectResult(savedContentObject, null);
