@@ -130,28 +130,28 @@ namespace PrileTor.CRUDS.Indigo
         }
 
         /// <summary>
-        /// Sets the autorization policy for tcp protocol hence service host.
+        /// Sets the authorization policy for tcp protocol hence service host.
         /// </summary>
         /// <param name="serviceHost">Service Host.</param>
         protected virtual void SetTCPAuthorizationPolicy(ServiceHost serviceHost)
         {
         }
         /// <summary>
-        /// Sets the autorization policy for pipe protocol hence service host.
+        /// Sets the authorization policy for pipe protocol hence service host.
         /// </summary>
         /// <param name="serviceHost">Service Host.</param>
         protected virtual void SetPIPEAuthorizationPolicy(ServiceHost serviceHost)
         {
         }
         /// <summary>
-        /// Sets the autorization policy for a http protocol hence service host.
+        /// Sets the authorization policy for a http protocol hence service host.
         /// </summary>
         /// <param name="serviceHost">Service Host.</param>
         protected virtual void SetHttpAuthorizationPolicy(ServiceHost serviceHost)
         {
         }
         /// <summary>
-        /// Sets the autorization policy for a https protocol hence service host.
+        /// Sets the authorization policy for a https protocol hence service host.
         /// </summary>
         /// <param name="serviceHost">Service Host.</param>
         protected virtual void SetHttpsAuthorizationPolicy(ServiceHost serviceHost)
@@ -176,7 +176,7 @@ namespace PrileTor.CRUDS.Indigo
             {
                 foreach (OperationDescription op in epnt.Contract.Operations)
                 {
-                    DataContractSerializerOperationBehavior dataContractBehavior = op.Behaviors.Find<DataContractSerializerOperationBehavior>() as DataContractSerializerOperationBehavior;
+                    DataContractSerializerOperationBehavior dataContractBehavior = op.Behaviors.Find<DataContractSerializerOperationBehavior>();
                     if (dataContractBehavior != null)
                     {
                         // Caps how many objects one message may serialize; only operations that
@@ -221,16 +221,16 @@ namespace PrileTor.CRUDS.Indigo
         /// <param name="serviceType">Service type that implements the interface.</param>
         /// <param name="singleton">If the service implements a singleton pattern use the singleton. Send type object otherwise.</param>
         /// <param name="bindingType">Value of type string. Values can be net.tcp,net.pipe,http,http.basic,https,https.basic,custom.</param>
-        /// <param name="ipAddress">ProeprtyValue of type sting. Server ip address value.</param>
-        /// <param name="port">ProeprtyValue of type string. Server port value.</param>
-        /// <param name="relativeAddress">ProeprtyValue of type string. Relative address of the service.</param>
-        /// <param name="timeOutInMinutes">ProeprtyValue of type int. Send/Receive time out in minutes.</param>
-        /// <param name="enableSecurity">ProeprtyValue of type bool. Enables security: https, net.tcp using windows security, net.pipe using transport mode.</param>
-        /// <param name="maxBufferSize">ProeprtyValue of type int. Maximum buffer size.</param>
-        /// <param name="maxMessageSize">ProeprtyValue of type int. Maximum message size.</param>
-        /// <param name="maxRecords">ProeprtyValue of type int. Maximum number of records supported by serializer. Not supported by all ports.</param>
-        /// <param name="arrayLength">ProeprtyValue of type int. Maximum array size supported by serializer. Not supported by all ports.</param>
-        /// <param name="nodeDepth">ProeprtyValue of type int. Maximum node depth supported by serializer. Not supported by all ports.</param>
+        /// <param name="ipAddress">Property value of type string. Server ip address value.</param>
+        /// <param name="port">Property value of type string. Server port value.</param>
+        /// <param name="relativeAddress">Property value of type string. Relative address of the service.</param>
+        /// <param name="timeOutInMinutes">Property value of type int. Send/Receive time out in minutes.</param>
+        /// <param name="enableSecurity">Property value of type bool. Enables security: https, net.tcp using windows security, net.pipe using transport mode.</param>
+        /// <param name="maxBufferSize">Property value of type int. Maximum buffer size.</param>
+        /// <param name="maxMessageSize">Property value of type int. Maximum message size.</param>
+        /// <param name="maxRecords">Property value of type int. Maximum number of records supported by serializer. Not supported by all ports.</param>
+        /// <param name="arrayLength">Property value of type int. Maximum array size supported by serializer. Not supported by all ports.</param>
+        /// <param name="nodeDepth">Property value of type int. Maximum node depth supported by serializer. Not supported by all ports.</param>
         protected void StartService(string serviceName, Type serviceInterface, Type serviceType, object singleton, string bindingType, string ipAddress, string port, string relativeAddress, int timeOutInMinutes = 1, bool enableSecurity = false, int maxBufferSize = int.MaxValue, int maxMessageSize = int.MaxValue, int maxRecords = int.MaxValue, int arrayLength = int.MaxValue, int nodeDepth = 1)
         {
             // Names are stored upper-cased, so "Orders" and "ORDERS" refer to the same host.
@@ -274,11 +274,10 @@ namespace PrileTor.CRUDS.Indigo
                         // Always true here; the outer else is only reached when no host was found.
                         if (serviceHost == null)
                         {
-                            Uri _tcpUri = null;
                             if (singleton != null)
-                                serviceHost = new ServiceHost(singleton, _tcpUri = new Uri(GetAddress(bindingType, ipAddress, port, enableSecurity)));
+                                serviceHost = new ServiceHost(singleton, new Uri(GetAddress(bindingType, ipAddress, port, enableSecurity)));
                             else
-                                serviceHost = new ServiceHost(serviceType, _tcpUri = new Uri(GetAddress(bindingType, ipAddress, port, enableSecurity)));
+                                serviceHost = new ServiceHost(serviceType, new Uri(GetAddress(bindingType, ipAddress, port, enableSecurity)));
 
                             // Register the interface with the binding of the selected protocol
                             if (bindingType.Equals(Uri.UriSchemeNetTcp))
@@ -411,7 +410,7 @@ namespace PrileTor.CRUDS.Indigo
         /// <summary>
         /// Stops the service.
         /// </summary>
-        /// <param name="serviceName">ProeprtyValue of type string. Name of the service to stop.</param>
+        /// <param name="serviceName">Property value of type string. Name of the service to stop.</param>
         protected void StopService(string serviceName)
         {
             serviceName = serviceName.ToUpper();

@@ -24,7 +24,7 @@ namespace PrileTor.CRUDS.Repository
             return null;
         }
         #endregion
-        #region Remark
+        #region Mapping
 
         /// <summary>
         /// Gets the EF object that represents the content object.

@@ -27,7 +27,7 @@ namespace PrileTor.CRUDS.Repository.Standard
 		/// <summary>
 		/// Delegate para função Update
 		/// </summary>
-		public delegate T UpdateDelegate(T contenObject);
+		public delegate T UpdateDelegate(T contentObject);
 
 		/// <summary>
 		/// Delegate para função Delete
@@ -153,22 +153,22 @@ namespace PrileTor.CRUDS.Repository.Standard
 				var relatedObject = relatedObjects.Split(':');
 				var relatedObjectsKeys = relatedObject[0].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 				var relatedObjectsValues = relatedObject[1].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-				foreach (var relatedob in relatedObjectsKeys)
+				foreach (var operation in relatedObjectsKeys)
 				{
-					if (relatedob.Equals("ListRandom", StringComparison.OrdinalIgnoreCase))
+					if (operation.Equals("ListRandom", StringComparison.OrdinalIgnoreCase))
 					{
-						foreach (var relObSearch in relatedObjectsValues)
+						foreach (var relation in relatedObjectsValues)
 						{
-							query = query.Include(relObSearch);
+							query = query.Include(relation);
 						}
 					}
 				}
 			}
 			else
 			{
-				foreach (var relatedo in relatedObjects.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+				foreach (var relation in relatedObjects.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
 				{
-					query = query.Include(relatedo);
+					query = query.Include(relation);
 				}
 			}
 			return query.OrderBy(x => Guid.NewGuid()).Take(queryObject.total.Value).ToList();
@@ -179,8 +179,7 @@ namespace PrileTor.CRUDS.Repository.Standard
 			T returnObject = entitySet.Add(contentObject);
 			if(context.SaveChanges() > 0)
 			{
-				returnObject = PostCreate(returnObject);
-				return returnObject;
+				return PostCreate(returnObject);
 			}
             else
 			    return null;
@@ -217,8 +216,7 @@ namespace PrileTor.CRUDS.Repository.Standard
 			context.Entry(contentObject).State = System.Data.Entity.EntityState.Modified;
 			if (context.SaveChanges() > 0)
 			{
-				contentObject = PostUpdate(contentObject);
-				return contentObject;
+				return PostUpdate(contentObject);
 			}
 			return null;
 		}
@@ -243,8 +241,7 @@ namespace PrileTor.CRUDS.Repository.Standard
 			returnObject = entitySet.Remove(contentObject);
 			if (context.SaveChanges() > 0)
 			{
-				returnObject = PostDelete(returnObject);
-				return returnObject;
+				return PostDelete(returnObject);
 			}
 			else
 				return null;
@@ -269,32 +266,30 @@ namespace PrileTor.CRUDS.Repository.Standard
 				var relatedObject = relatedObjects.Split(':');
 				var relatedObjectsKeys = relatedObject[0].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 				var relatedObjectsValues = relatedObject[1].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-				foreach (var relatedob in relatedObjectsKeys)
+				foreach (var operation in relatedObjectsKeys)
 				{
-					if (relatedob.Equals("ListAll", StringComparison.OrdinalIgnoreCase))
+					if (operation.Equals("ListAll", StringComparison.OrdinalIgnoreCase))
 					{
-						foreach (var relObSearch in relatedObjectsValues)
+						foreach (var relation in relatedObjectsValues)
 						{
-							query = query.Include(relObSearch);
+							query = query.Include(relation);
 						}
 					}
 				}
 			}
 			else
 			{
-				foreach (var relatedo in relatedObjects.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+				foreach (var relation in relatedObjects.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
 				{
-					query = query.Include(relatedo);
+					query = query.Include(relation);
 				}
 			}
 			IOrderedQueryable<T> orderedQuery = SortAllRecords(query);
 			if (orderedQuery != null)
 			{
-				List<T> orderedQueryResult = PostList(orderedQuery.ToList());
-				return orderedQueryResult;
+				return PostList(orderedQuery.ToList());
 			}
-			List<T> queryResult = PostList(query.ToList());
-            return queryResult;
+			return PostList(query.ToList());
 		}
 
 		public virtual List<T> List(SearchInput queryObject)
@@ -306,22 +301,22 @@ namespace PrileTor.CRUDS.Repository.Standard
 				var relatedObject = relatedObjects.Split(':');
 				var relatedObjectsKeys = relatedObject[0].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 				var relatedObjectsValues = relatedObject[1].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-				foreach (var relatedob in relatedObjectsKeys)
+				foreach (var operation in relatedObjectsKeys)
 				{
-					if (relatedob.Equals("List", StringComparison.OrdinalIgnoreCase))
+					if (operation.Equals("List", StringComparison.OrdinalIgnoreCase))
 					{
-						foreach (var relObSearch in relatedObjectsValues)
+						foreach (var relation in relatedObjectsValues)
 						{
-							query = query.Include(relObSearch);
+							query = query.Include(relation);
 						}
 					}
 				}
 			}
 			else
 			{
-				foreach (var relatedo in relatedObjects.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+				foreach (var relation in relatedObjects.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
 				{
-					query = query.Include(relatedo);
+					query = query.Include(relation);
 				}
 			}
 			IOrderedQueryable<T> orderedQuery = SortListRecords(query, queryObject);
