@@ -90,15 +90,13 @@ namespace PrileTor.ICRUDS.Standard
                 // values at that moment and is not rebuilt afterwards.
                 if (m_HttpClient == null)
                 {
-                    // The field must be assigned before the HttpClient property is read on the
-                    // next lines. Otherwise the getter would call itself again.
                     m_HttpClient = new HttpClient();
                     m_HttpClient.BaseAddress = new Uri(this.GetBaseAddress);
-                    HttpClient.DefaultRequestHeaders.Accept.Clear();
-                    HttpClient.DefaultRequestHeaders.Accept.Add(
+                    m_HttpClient.DefaultRequestHeaders.Accept.Clear();
+                    m_HttpClient.DefaultRequestHeaders.Accept.Add(
                         new MediaTypeWithQualityHeaderValue("application/json"));
                     // Requests that take longer than two minutes are cancelled by HttpClient.
-                    HttpClient.Timeout = new TimeSpan(0, 2, 0);
+                    m_HttpClient.Timeout = new TimeSpan(0, 2, 0);
                 }
                 return m_HttpClient;
             }

@@ -65,9 +65,9 @@ namespace PrileTor.ICRUDS.Standard
                     m_HttpClient.BaseAddress = new Uri(GetBaseAddress);
                     // The accept header and two-minute timeout are set once here and apply to
                     // every request this client sends.
-                    HttpClient.DefaultRequestHeaders.Accept.Clear();
-                    HttpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-                    HttpClient.Timeout = new TimeSpan(0, 2, 0);
+                    m_HttpClient.DefaultRequestHeaders.Accept.Clear();
+                    m_HttpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+                    m_HttpClient.Timeout = new TimeSpan(0, 2, 0);
                 }
 
                 return m_HttpClient;

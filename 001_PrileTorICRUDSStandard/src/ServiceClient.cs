@@ -265,7 +265,7 @@ namespace PrileTor.ICRUDS.Standard
         /// </summary>
         public void CreateCallback(IAsyncResult iResult)
         {
-            CRUDContentDelegate createDelegate = (iResult.AsyncState) as CRUDContentDelegate;
+            CRUDContentDelegate createDelegate = iResult.AsyncState as CRUDContentDelegate;
             try
             {
                 // EndInvoke rethrows any exception from Create here, which turns it into a failure
@@ -300,10 +300,10 @@ namespace PrileTor.ICRUDS.Standard
 
         public void ReadCallback(IAsyncResult iResult)
         {
-            CRUDObjectDelegate searchDelegate = (iResult).AsyncState as CRUDObjectDelegate;
+            CRUDObjectDelegate readDelegate = iResult.AsyncState as CRUDObjectDelegate;
             try
             {
-                Object contentObject = searchDelegate.EndInvoke(iResult);
+                Object contentObject = readDelegate.EndInvoke(iResult);
 
                     ReportMessage(new ActionMessage { Message = "Read successfully.", MethodType = MethodType.ReadCallBack });
                     ReportContentObject((T)contentObject, new MethodEventArgs { MethodType = MethodType.ReadAsync });
@@ -325,7 +325,7 @@ namespace PrileTor.ICRUDS.Standard
 
         public void UpdateCallback(IAsyncResult iResult)
         {
-            CRUDContentDelegate updateDelegate = (iResult.AsyncState) as CRUDContentDelegate;
+            CRUDContentDelegate updateDelegate = iResult.AsyncState as CRUDContentDelegate;
             try
             {
                 T contentObject = updateDelegate.EndInvoke(iResult);
@@ -350,7 +350,7 @@ namespace PrileTor.ICRUDS.Standard
 
         public void DeleteCallback(IAsyncResult iResult)
         {
-            CRUDContentDelegate deleteDelegate = (iResult.AsyncState) as CRUDContentDelegate;
+            CRUDContentDelegate deleteDelegate = iResult.AsyncState as CRUDContentDelegate;
             try
             {
                 T contentObject = deleteDelegate.EndInvoke(iResult);
@@ -375,10 +375,10 @@ namespace PrileTor.ICRUDS.Standard
 
         public void ListCallback(IAsyncResult iResult)
         {
-            CRUDListDelegate queryDelegate = (iResult.AsyncState) as CRUDListDelegate;
+            CRUDListDelegate listDelegate = iResult.AsyncState as CRUDListDelegate;
             try
             {
-                List<T> contentObjects = queryDelegate.EndInvoke(iResult);
+                List<T> contentObjects = listDelegate.EndInvoke(iResult);
 
                     ReportMessage(new ActionMessage { Message = "Listed successfully.", MethodType = MethodType.ListCallBack });
                     // A null result is passed on as null.
@@ -410,13 +410,13 @@ namespace PrileTor.ICRUDS.Standard
 
         public void MethodCallback(IAsyncResult iResult)
         {
-            MethodStateObject methodStateObject = (iResult.AsyncState) as MethodStateObject;
+            MethodStateObject methodStateObject = iResult.AsyncState as MethodStateObject;
 
             try
             {
                 // A wrong state type would make this cast null and throw inside the try, which is
                 // reported as a failure event.
-                Object contentObject = ((methodStateObject.DelegateObject) as CRUDMethodDelegate).EndInvoke(iResult);
+                Object contentObject = (methodStateObject.DelegateObject as CRUDMethodDelegate).EndInvoke(iResult);
 
                     ReportMessage(new ActionMessage { Message = "Completed successfully.", MethodType = MethodType.MethodCallBack });
                     ReportObject(contentObject, new MethodEventArgs { MethodType = MethodType.MethodAsync, MethodInput = methodStateObject.MethodInput });
@@ -449,11 +449,11 @@ namespace PrileTor.ICRUDS.Standard
 
         public void MethodObjectCallback(IAsyncResult iResult)
         {
-            MethodStateObject methodStateObject = (iResult.AsyncState) as MethodStateObject;
+            MethodStateObject methodStateObject = iResult.AsyncState as MethodStateObject;
 
             try
             {
-                Object contentObject = ((methodStateObject.DelegateObject) as CRUDMethodObjectDelegate).EndInvoke(iResult);
+                Object contentObject = (methodStateObject.DelegateObject as CRUDMethodObjectDelegate).EndInvoke(iResult);
 
                     ReportMessage(new ActionMessage { Message = "Completed successfully.", MethodType = MethodType.MethodObjectCallBack });
                     ReportObject(contentObject, new MethodEventArgs { MethodType = MethodType.MethodObjectAsync, MethodInput = methodStateObject.MethodInput });

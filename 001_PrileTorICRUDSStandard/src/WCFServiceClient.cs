@@ -196,10 +196,10 @@ namespace PrileTor.ICRUDS.Standard
             // The start message is raised synchronously on the caller's thread, before the work is
             // queued.
             this.ReportMessage(new ActionMessage() { Message = string.Format("Creating new {0}...", ServiceEntityMessageTitle), MethodType = MethodType.CreateAsync });
-            CRUDContentDelegate CrudDelegate = new CRUDContentDelegate(this.Create);
+            CRUDContentDelegate crudDelegate = new CRUDContentDelegate(this.Create);
             // The delegate itself travels as AsyncState because EndInvoke must be called on the
             // same delegate instance that began the call.
-            CrudDelegate.BeginInvoke(contentObject, new AsyncCallback(this.CreateCallback), CrudDelegate);
+            crudDelegate.BeginInvoke(contentObject, new AsyncCallback(this.CreateCallback), crudDelegate);
         }
 
         /// <summary>
@@ -207,12 +207,12 @@ namespace PrileTor.ICRUDS.Standard
         /// </summary>
         public void CreateCallback(IAsyncResult iResult)
         {
-            CRUDContentDelegate CrudDelegate = (CRUDContentDelegate)iResult.AsyncState;
+            CRUDContentDelegate crudDelegate = (CRUDContentDelegate)iResult.AsyncState;
             try
             {
                 // EndInvoke rethrows any exception Create threw, so service failures land in the
                 // catch below.
-                T resultObject = CrudDelegate.EndInvoke(iResult);
+                T resultObject = crudDelegate.EndInvoke(iResult);
                 this.ReportMessage(new ActionMessage() { Message = "Created successfully.", MethodType = MethodType.CreateCallBack });
                 // The result is tagged with the starting MethodType (CreateAsync), not
                 // CreateCallBack. Only the progress message uses the CallBack value.
@@ -233,15 +233,15 @@ namespace PrileTor.ICRUDS.Standard
             this.ReportMessage(new ActionMessage() { Message = string.Format("Reading existing {0}...", ServiceEntityMessageTitle), MethodType = MethodType.ReadAsync });
             // Read returns T, which binds to this object-returning delegate because T is
             // constrained to a class, so the return type is covariant.
-            CRUDObjectDelegate CrudDelegate = new CRUDObjectDelegate(this.Read);
-            CrudDelegate.BeginInvoke(id, new AsyncCallback(this.ReadCallback), CrudDelegate);
+            CRUDObjectDelegate crudDelegate = new CRUDObjectDelegate(this.Read);
+            crudDelegate.BeginInvoke(id, new AsyncCallback(this.ReadCallback), crudDelegate);
         }
         public void ReadCallback(IAsyncResult iResult)
         {
-            CRUDObjectDelegate CrudDelegate = (CRUDObjectDelegate)iResult.AsyncState;
+            CRUDObjectDelegate crudDelegate = (CRUDObjectDelegate)iResult.AsyncState;
             try
             {
-                object resultObject = CrudDelegate.EndInvoke(iResult);
+                object resultObject = crudDelegate.EndInvoke(iResult);
                 this.ReportMessage(new ActionMessage() { Message = "Read successfully.", MethodType = MethodType.ReadCallBack });
                 this.ReportContentObject((T)resultObject, new MethodEventArgs() { MethodType = MethodType.ReadAsync });
             }
@@ -256,15 +256,15 @@ namespace PrileTor.ICRUDS.Standard
         public void UpdateAsync(T contentObject)
         {
             this.ReportMessage(new ActionMessage() { Message = string.Format("Updating existing {0}...", ServiceEntityMessageTitle), MethodType = MethodType.UpdateAsync });
-            CRUDContentDelegate CrudDelegate = new CRUDContentDelegate(this.Update);
-            CrudDelegate.BeginInvoke(contentObject, new AsyncCallback(this.UpdateCallback), CrudDelegate);
+            CRUDContentDelegate crudDelegate = new CRUDContentDelegate(this.Update);
+            crudDelegate.BeginInvoke(contentObject, new AsyncCallback(this.UpdateCallback), crudDelegate);
         }
         public void UpdateCallback(IAsyncResult iResult)
         {
-            CRUDContentDelegate CrudDelegate = (CRUDContentDelegate)iResult.AsyncState;
+            CRUDContentDelegate crudDelegate = (CRUDContentDelegate)iResult.AsyncState;
             try
             {
-                T resultObject = CrudDelegate.EndInvoke(iResult);
+                T resultObject = crudDelegate.EndInvoke(iResult);
                 this.ReportMessage(new ActionMessage() { Message = "Updated successfully.", MethodType = MethodType.UpdateCallBack });
                 this.ReportContentObject(resultObject, new MethodEventArgs() { MethodType = MethodType.UpdateAsync });
             }
@@ -278,15 +278,15 @@ namespace PrileTor.ICRUDS.Standard
         public void DeleteAsync(T contentObject)
         {
             this.ReportMessage(new ActionMessage() { Message = string.Format("Deleting existing {0}...", ServiceEntityMessageTitle), MethodType = MethodType.DeleteAsync });
-            CRUDContentDelegate CrudDelegate = new CRUDContentDelegate(this.Delete);
-            CrudDelegate.BeginInvoke(contentObject, new AsyncCallback(this.DeleteCallback), CrudDelegate);
+            CRUDContentDelegate crudDelegate = new CRUDContentDelegate(this.Delete);
+            crudDelegate.BeginInvoke(contentObject, new AsyncCallback(this.DeleteCallback), crudDelegate);
         }
         public void DeleteCallback(IAsyncResult iResult)
         {
-            CRUDContentDelegate CrudDelegate = (CRUDContentDelegate)iResult.AsyncState;
+            CRUDContentDelegate crudDelegate = (CRUDContentDelegate)iResult.AsyncState;
             try
             {
-                T resultObject = CrudDelegate.EndInvoke(iResult);
+                T resultObject = crudDelegate.EndInvoke(iResult);
                 this.ReportMessage(new ActionMessage() { Message = "Deleted successfully.", MethodType = MethodType.DeleteCallBack });
                 this.ReportContentObject(resultObject, new MethodEventArgs() { MethodType = MethodType.DeleteAsync });
             }
@@ -300,17 +300,17 @@ namespace PrileTor.ICRUDS.Standard
         public void ListAsync(SearchInput queryObject)
         {
             // Unlike the other operations this message does not include ServiceEntityMessageTitle.
-            this.ReportMessage(new ActionMessage() { Message = string.Format("Listing ..."), MethodType = MethodType.ListAsync });
-            CRUDListDelegate CrudDelegate = new CRUDListDelegate(this.List);
-            CrudDelegate.BeginInvoke(queryObject, new AsyncCallback(this.ListCallback), CrudDelegate);
+            this.ReportMessage(new ActionMessage() { Message = "Listing ...", MethodType = MethodType.ListAsync });
+            CRUDListDelegate crudDelegate = new CRUDListDelegate(this.List);
+            crudDelegate.BeginInvoke(queryObject, new AsyncCallback(this.ListCallback), crudDelegate);
         }
 
         public void ListCallback(IAsyncResult iResult)
         {
-            CRUDListDelegate CrudDelegate = (CRUDListDelegate)iResult.AsyncState;
+            CRUDListDelegate crudDelegate = (CRUDListDelegate)iResult.AsyncState;
             try
             {
-                List<T> resultListObjects = CrudDelegate.EndInvoke(iResult);
+                List<T> resultListObjects = crudDelegate.EndInvoke(iResult);
                 MethodEventArgs methodEventArgs = new MethodEventArgs { MethodType = MethodType.ListAsync };
                 this.ReportMessage(new ActionMessage() { Message = "Listed successfully.", MethodType = MethodType.ListCallBack });
                 // A null service result is passed on as null instead of an empty list, so
@@ -327,15 +327,15 @@ namespace PrileTor.ICRUDS.Standard
         public void MethodAsync(string target)
         {
             this.ReportMessage(new ActionMessage() { Message = string.Format("Processing {0} ...", ServiceEntityMessageTitle), MethodType = MethodType.MethodAsync });
-            CRUDMethodDelegate Delegate = new CRUDMethodDelegate(this.Method);
+            CRUDMethodDelegate methodDelegate = new CRUDMethodDelegate(this.Method);
             MethodStateObject stateObject = new MethodStateObject()
             {
-                 DelegateObject = Delegate,
+                 DelegateObject = methodDelegate,
                  MethodInput = new MethodInput() { Target = target }
             };
             // The target is passed both as the call argument and inside stateObject.MethodInput.
             // The callback only sees the second copy.
-            Delegate.BeginInvoke(target, new AsyncCallback(this.MethodCallback), stateObject);
+            methodDelegate.BeginInvoke(target, new AsyncCallback(this.MethodCallback), stateObject);
         }
 
         // method callback
@@ -344,8 +344,8 @@ namespace PrileTor.ICRUDS.Standard
             MethodStateObject stateObject = (MethodStateObject)iResult.AsyncState;  //MethodStateObject
             try
             {
-                CRUDMethodDelegate Delegate = (CRUDMethodDelegate)stateObject.DelegateObject;
-                object resultObject = Delegate.EndInvoke(iResult);
+                CRUDMethodDelegate methodDelegate = (CRUDMethodDelegate)stateObject.DelegateObject;
+                object resultObject = methodDelegate.EndInvoke(iResult);
                 this.ReportMessage(new ActionMessage() { Message = "Completed successfully.", MethodType = MethodType.MethodCallBack });
                 // MethodInput is attached on success so view code can route the result by target
                 // name.
@@ -363,13 +363,13 @@ namespace PrileTor.ICRUDS.Standard
         public void MethodObjectAsync(object contentObject, string target)
         {
             this.ReportMessage(new ActionMessage() { Message = string.Format("Processing {0} ...", ServiceEntityMessageTitle), MethodType = MethodType.MethodObjectAsync });
-            CRUDMethodObjectDelegate Delegate = new CRUDMethodObjectDelegate(this.MethodObject);
+            CRUDMethodObjectDelegate methodDelegate = new CRUDMethodObjectDelegate(this.MethodObject);
             MethodStateObject stateObject = new MethodStateObject()
             {
-                DelegateObject = Delegate,
+                DelegateObject = methodDelegate,
                 MethodInput = new MethodInput() { Target = target }
             };
-            Delegate.BeginInvoke(contentObject, target, new AsyncCallback(this.MethodObjectCallback), stateObject);
+            methodDelegate.BeginInvoke(contentObject, target, new AsyncCallback(this.MethodObjectCallback), stateObject);
         }
 
         // method callback
@@ -378,8 +378,8 @@ namespace PrileTor.ICRUDS.Standard
             MethodStateObject stateObject = (MethodStateObject)iResult.AsyncState;  //MethodStateObject
             try
             {
-                CRUDMethodObjectDelegate Delegate = (CRUDMethodObjectDelegate)stateObject.DelegateObject;
-                object resultObject = Delegate.EndInvoke(iResult);
+                CRUDMethodObjectDelegate methodDelegate = (CRUDMethodObjectDelegate)stateObject.DelegateObject;
+                object resultObject = methodDelegate.EndInvoke(iResult);
                 this.ReportMessage(new ActionMessage() { Message = "Completed successfully.", MethodType = MethodType.MethodObjectCallBack });
                 this.ReportObject(resultObject, new MethodEventArgs { MethodType = MethodType.MethodObjectAsync, MethodInput = stateObject.MethodInput });
             }
@@ -393,13 +393,13 @@ namespace PrileTor.ICRUDS.Standard
         public void MethodContentAsync(T contentObject, string target)
         {
             this.ReportMessage(new ActionMessage() { Message = string.Format("Processing content {0}...", ServiceEntityMessageTitle), MethodType = MethodType.MethodContentAsync });
-            CRUDMethodContentDelegate Delegate = new CRUDMethodContentDelegate(this.MethodContent);
+            CRUDMethodContentDelegate methodDelegate = new CRUDMethodContentDelegate(this.MethodContent);
             MethodStateObject stateObject = new MethodStateObject()
             {
-                DelegateObject = Delegate,
+                DelegateObject = methodDelegate,
                 MethodInput = new MethodInput() { Target = target }
             };
-            Delegate.BeginInvoke(contentObject, target, new AsyncCallback(this.MethodContentCallback), stateObject);
+            methodDelegate.BeginInvoke(contentObject, target, new AsyncCallback(this.MethodContentCallback), stateObject);
         }
 
         // method content callback
@@ -408,8 +408,8 @@ namespace PrileTor.ICRUDS.Standard
             MethodStateObject stateObject = (MethodStateObject)asyncResult.AsyncState;  //MethodStateObject
             try
             {
-                CRUDMethodContentDelegate Delegate = (CRUDMethodContentDelegate)stateObject.DelegateObject;
-                T resultObject = Delegate.EndInvoke(asyncResult);
+                CRUDMethodContentDelegate methodDelegate = (CRUDMethodContentDelegate)stateObject.DelegateObject;
+                T resultObject = methodDelegate.EndInvoke(asyncResult);
                 this.ReportMessage(new ActionMessage() { Message = "Completed successfully.", MethodType = MethodType.MethodContentCallBack });
                 this.ReportContentObject(resultObject, new MethodEventArgs { MethodType = MethodType.MethodContentAsync, MethodInput = stateObject.MethodInput });
             }
@@ -423,13 +423,13 @@ namespace PrileTor.ICRUDS.Standard
         public void MethodContentListAsync(List<T> contentObjects, string target)
         {
             this.ReportMessage(new ActionMessage() { Message = string.Format("Processing content {0}...", ServiceEntityMessageTitle), MethodType = MethodType.MethodContentListAsync });
-            CRUDMethodContentListDelegate Delegate = new CRUDMethodContentListDelegate(this.MethodContentList);
+            CRUDMethodContentListDelegate methodDelegate = new CRUDMethodContentListDelegate(this.MethodContentList);
             MethodStateObject stateObject = new MethodStateObject()
             {
-                DelegateObject = Delegate,
+                DelegateObject = methodDelegate,
                 MethodInput = new MethodInput() { Target = target }
             };
-            Delegate.BeginInvoke(contentObjects, target, new AsyncCallback(this.MethodContentListCallback), stateObject);
+            methodDelegate.BeginInvoke(contentObjects, target, new AsyncCallback(this.MethodContentListCallback), stateObject);
         }
 
         // method callback
@@ -438,8 +438,8 @@ namespace PrileTor.ICRUDS.Standard
             MethodStateObject stateObject = (MethodStateObject)asyncResult.AsyncState;  //MethodStateObject
             try
             {
-                CRUDMethodContentListDelegate Delegate = (CRUDMethodContentListDelegate)stateObject.DelegateObject;
-                List<T> resultObject = Delegate.EndInvoke(asyncResult);
+                CRUDMethodContentListDelegate methodDelegate = (CRUDMethodContentListDelegate)stateObject.DelegateObject;
+                List<T> resultObject = methodDelegate.EndInvoke(asyncResult);
                 this.ReportMessage(new ActionMessage() { Message = "Completed successfully.", MethodType = MethodType.MethodContentListCallBack });
                 this.ReportContentObjectList(resultObject, new MethodEventArgs { MethodType = MethodType.MethodContentListAsync, MethodInput = stateObject.MethodInput });
             }
@@ -457,13 +457,13 @@ namespace PrileTor.ICRUDS.Standard
         public void MethodSearchAsync(SearchInput searchInputObject, string target)
         { 
             this.ReportMessage(new ActionMessage() { Message = string.Format("Processing content {0}...", ServiceEntityMessageTitle), MethodType = MethodType.MethodSearchAsync });
-            CRUDMethodSearchDelegate Delegate = new CRUDMethodSearchDelegate(this.MethodSearch);
+            CRUDMethodSearchDelegate methodDelegate = new CRUDMethodSearchDelegate(this.MethodSearch);
             MethodStateObject stateObject = new MethodStateObject()
             {
-                DelegateObject = Delegate,
+                DelegateObject = methodDelegate,
                 MethodInput = new MethodInput() { Target = target }
             };
-            Delegate.BeginInvoke(searchInputObject, target, new AsyncCallback(this.MethodSearchCallback), stateObject);
+            methodDelegate.BeginInvoke(searchInputObject, target, new AsyncCallback(this.MethodSearchCallback), stateObject);
         }
 
         // method callback
@@ -472,8 +472,8 @@ namespace PrileTor.ICRUDS.Standard
             MethodStateObject stateObject = (MethodStateObject)asyncResult.AsyncState;  //MethodStateObject
             try
             {
-                CRUDMethodSearchDelegate Delegate = (CRUDMethodSearchDelegate)stateObject.DelegateObject;
-                T resultObject = Delegate.EndInvoke(asyncResult);
+                CRUDMethodSearchDelegate methodDelegate = (CRUDMethodSearchDelegate)stateObject.DelegateObject;
+                T resultObject = methodDelegate.EndInvoke(asyncResult);
                 this.ReportMessage(new ActionMessage() { Message = "Completed successfully.", MethodType = MethodType.MethodSearchCallBack });
                 this.ReportContentObject(resultObject, new MethodEventArgs { MethodType = MethodType.MethodSearchAsync, MethodInput = stateObject.MethodInput });
             }
@@ -488,13 +488,13 @@ namespace PrileTor.ICRUDS.Standard
         public void MethodSearchListAsync(SearchInput searchInputObject, string target)
         {
             this.ReportMessage(new ActionMessage() { Message = string.Format("Processing content {0}...", ServiceEntityMessageTitle), MethodType = MethodType.MethodSearchListAsync });
-            CRUDMethodSearchListDelegate Delegate = new CRUDMethodSearchListDelegate(this.MethodSearchList);
+            CRUDMethodSearchListDelegate methodDelegate = new CRUDMethodSearchListDelegate(this.MethodSearchList);
             MethodStateObject stateObject = new MethodStateObject()
             {
-                DelegateObject = Delegate,
+                DelegateObject = methodDelegate,
                 MethodInput = new MethodInput() { Target = target }
             };
-            Delegate.BeginInvoke(searchInputObject, target, new AsyncCallback(this.MethodSearchListCallback), stateObject);          
+            methodDelegate.BeginInvoke(searchInputObject, target, new AsyncCallback(this.MethodSearchListCallback), stateObject);          
         }
 
         // method callback
@@ -503,8 +503,8 @@ namespace PrileTor.ICRUDS.Standard
             MethodStateObject stateObject = (MethodStateObject)asyncResult.AsyncState;  //MethodStateObject
             try
             {
-                CRUDMethodSearchListDelegate Delegate = (CRUDMethodSearchListDelegate)stateObject.DelegateObject;
-                List<T> resultObject = Delegate.EndInvoke(asyncResult);
+                CRUDMethodSearchListDelegate methodDelegate = (CRUDMethodSearchListDelegate)stateObject.DelegateObject;
+                List<T> resultObject = methodDelegate.EndInvoke(asyncResult);
                 this.ReportMessage(new ActionMessage() { Message = "Completed successfully.", MethodType = MethodType.MethodSearchListCallBack });
                 this.ReportContentObjectList(resultObject, new MethodEventArgs { MethodType = MethodType.MethodSearchListAsync, MethodInput = stateObject.MethodInput });
             }
@@ -517,13 +517,13 @@ namespace PrileTor.ICRUDS.Standard
         public void MethodSearchObjectAsync(SearchInput searchInputObject, string target)
         {
             this.ReportMessage(new ActionMessage() { Message = string.Format("Processing content {0}...", ServiceEntityMessageTitle), MethodType = MethodType.MethodSearchObjectAsync });
-            CRUDMethodSearchObjectDelegate Delegate = new CRUDMethodSearchObjectDelegate(this.MethodSearchObject);
+            CRUDMethodSearchObjectDelegate methodDelegate = new CRUDMethodSearchObjectDelegate(this.MethodSearchObject);
             MethodStateObject stateObject = new MethodStateObject()
             {
-                DelegateObject = Delegate,
+                DelegateObject = methodDelegate,
                 MethodInput = new MethodInput() { Target = target }
             };
-            Delegate.BeginInvoke(searchInputObject, target, new AsyncCallback(this.MethodSearchObjectCallback), stateObject);
+            methodDelegate.BeginInvoke(searchInputObject, target, new AsyncCallback(this.MethodSearchObjectCallback), stateObject);
         }
 
         public void MethodSearchObjectCallback(IAsyncResult asyncResult)
@@ -531,8 +531,8 @@ namespace PrileTor.ICRUDS.Standard
             MethodStateObject stateObject = (MethodStateObject)asyncResult.AsyncState;
             try
             {
-                CRUDMethodSearchObjectDelegate Delegate = (CRUDMethodSearchObjectDelegate)stateObject.DelegateObject;
-                object resultObject = Delegate.EndInvoke(asyncResult);
+                CRUDMethodSearchObjectDelegate methodDelegate = (CRUDMethodSearchObjectDelegate)stateObject.DelegateObject;
+                object resultObject = methodDelegate.EndInvoke(asyncResult);
                 this.ReportMessage(new ActionMessage() { Message = "Completed successfully.", MethodType = MethodType.MethodSearchObjectCallBack });
                 this.ReportObject(resultObject, new MethodEventArgs { MethodType = MethodType.MethodSearchObjectAsync, MethodInput = stateObject.MethodInput });
             }

@@ -138,9 +138,9 @@ namespace PrileTor.ICRUDS.Standard.Controller
       return JsonConvert.SerializeObject(contentObject);
     }
     /// <summary>
-    /// Yields json data representation from arbitray content object.
+    /// Yields json data representation from arbitrary content object.
     /// </summary>
-    /// <param name="contentObject">The arbitray data object.</param>
+    /// <param name="contentObject">The arbitrary data object.</param>
     /// <returns>Json source.</returns>
     public string GetJSONContent(object contentObject)
     {
@@ -273,7 +273,7 @@ namespace PrileTor.ICRUDS.Standard.Controller
     /// <param name="target">Name of target method.</param>
     /// <returns>Content object response in json format. The content is unknown but readily available for parsing 
     /// in string source format.</returns>
-    /// <exception cref="HttpRequestException">Method invokation was not Ok.</exception>
+    /// <exception cref="HttpRequestException">Method invocation was not Ok.</exception>
     public override object Method(string target)
     {
       ReportMessage(new ActionMessage
@@ -324,7 +324,7 @@ namespace PrileTor.ICRUDS.Standard.Controller
     /// <param name="contentObject">The json content object for method operation.</param>
     /// <param name="target">Name of target method.</param>
     /// <returns>Content object (string) response in json format for parsing or other interoperability.</returns>
-    /// <exception cref="HttpRequestException">Method invokation was not Ok.</exception>
+    /// <exception cref="HttpRequestException">Method invocation was not Ok.</exception>
     public override object MethodObject(object contentObject, string target)
     {
       ReportMessage(new ActionMessage

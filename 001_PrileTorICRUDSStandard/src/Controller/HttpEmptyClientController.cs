@@ -34,9 +34,9 @@ namespace PrileTor.ICRUDS.Standard.Controller
 		{
 			get
 			{
-				string _tmp = m_ServiceUri.Replace("//", "/");
-				_tmp = _tmp.StartsWith("/") ? _tmp.Remove(0, 1) : _tmp;
-				return string.Format("{0}://{1}:{2}/{3}", this.Protocol, m_IPAddress, m_Port, _tmp);
+				string _uri = m_ServiceUri.Replace("//", "/");
+				_uri = _uri.StartsWith("/") ? _uri.Remove(0, 1) : _uri;
+				return string.Format("{0}://{1}:{2}/{3}", this.Protocol, m_IPAddress, m_Port, _uri);
 			}
 		}
 
@@ -256,12 +256,12 @@ namespace PrileTor.ICRUDS.Standard.Controller
 			if(target.IndexOf(":") > 0)
 			{
 				// Remove web header attribute
-				string[] _tmp = target.Split(new char[] { ':' });
+				string[] _targetParts = target.Split(new char[] { ':' });
 
-				if(_tmp.Length == 2)
+				if(_targetParts.Length == 2)
 				{
-					target = _tmp[0];
-					_wTarget = _tmp[1];
+					target = _targetParts[0];
+					_wTarget = _targetParts[1];
 				}
 			}
 			// Invoke service

@@ -239,7 +239,7 @@ namespace PrileTor.ICRUDS.Standard.Controller
 
         #endregion Service Client
 
-        #region ServiceController Clients Contructors
+        #region ServiceController Clients Constructors
 
         /// <summary>
         /// Base constructor: it keeps the defaults Protocol "net.tcp", Asynchronous true and
@@ -405,7 +405,7 @@ namespace PrileTor.ICRUDS.Standard.Controller
             }
         }
 
-        #endregion ServiceController Clients Contructors
+        #endregion ServiceController Clients Constructors
 
         #region CRUD CallBacks 
 

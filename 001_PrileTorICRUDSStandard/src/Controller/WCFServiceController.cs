@@ -277,14 +277,14 @@ namespace PrileTor.ICRUDS.Standard.Controller
                     {
                         Namespace = "http://www.cruds-vendor.example/cruds/",
                         TransferMode = TransferMode.Streamed,
-                        MaxReceivedMessageSize = 2147483647
+                        MaxReceivedMessageSize = int.MaxValue
                     };
                 }
                 return new NetTcpBinding(SecurityMode.None)
                 {
                     Namespace = "http://www.cruds-vendor.example/cruds/",
                     TransferMode = TransferMode.Streamed,
-                    MaxReceivedMessageSize = 2147483647
+                    MaxReceivedMessageSize = int.MaxValue
                 };
             }
             else if (m_Protocol.Equals("http") || m_Protocol.Equals("https"))
@@ -299,7 +299,7 @@ namespace PrileTor.ICRUDS.Standard.Controller
                         Namespace = "http://www.cruds-vendor.example/cruds/",
                         TextEncoding = Encoding.UTF8,
                         TransferMode = TransferMode.Streamed,
-                        MaxReceivedMessageSize = 2147483647
+                        MaxReceivedMessageSize = int.MaxValue
                     };
                 }
                 return new BasicHttpBinding(BasicHttpSecurityMode.None)
@@ -307,7 +307,7 @@ namespace PrileTor.ICRUDS.Standard.Controller
                     Namespace = "http://www.cruds-vendor.example/cruds/",
                     TextEncoding = Encoding.UTF8,
                     TransferMode = TransferMode.Streamed,
-                    MaxReceivedMessageSize = 2147483647
+                    MaxReceivedMessageSize = int.MaxValue
                 };
             }
             return new NetTcpBinding(SecurityMode.None);

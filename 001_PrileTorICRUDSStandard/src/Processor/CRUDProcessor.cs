@@ -79,8 +79,8 @@ namespace PrileTor.ICRUDS.Standard.Processor
     /// </summary>
     public override T? Create(T contentObject)
     {
-      ((IViewModel<T>)m_CRUDViewModel!).SetProcessingStatus(true);
-      ((IViewModel<T>)m_CRUDViewModel).SetStatus("creating");
+      m_CRUDViewModel!.SetProcessingStatus(true);
+      m_CRUDViewModel.SetStatus("creating");
       ReportMessage(new ActionMessage
       {
         Message = "CRUDProcessor creating content object."
@@ -89,8 +89,8 @@ namespace PrileTor.ICRUDS.Standard.Processor
     }
     public override T? Read(object id)
     {
-      ((IViewModel<T>)m_CRUDViewModel!).SetProcessingStatus(true);
-      ((IViewModel<T>)m_CRUDViewModel).SetStatus("reading");
+      m_CRUDViewModel!.SetProcessingStatus(true);
+      m_CRUDViewModel.SetStatus("reading");
       ReportMessage(new ActionMessage
       {
         Message = string.Format("CRUDProcessor reading content ({0}) object.", id.ToString())
@@ -99,8 +99,8 @@ namespace PrileTor.ICRUDS.Standard.Processor
     }
     public override T? Update(T contentObject)
     {
-      ((IViewModel<T>)m_CRUDViewModel!).SetProcessingStatus(true);
-      ((IViewModel<T>)m_CRUDViewModel).SetStatus("updating");
+      m_CRUDViewModel!.SetProcessingStatus(true);
+      m_CRUDViewModel.SetStatus("updating");
       ReportMessage(new ActionMessage
       {
         Message = "CRUDProcessor updating content object."
@@ -109,8 +109,8 @@ namespace PrileTor.ICRUDS.Standard.Processor
     }
     public override T? Delete(T contentObject)
     {
-      ((IViewModel<T>)m_CRUDViewModel!).SetProcessingStatus(true);
-      ((IViewModel<T>)m_CRUDViewModel).SetStatus("deleting");
+      m_CRUDViewModel!.SetProcessingStatus(true);
+      m_CRUDViewModel.SetStatus("deleting");
       ReportMessage(new ActionMessage
       {
         Message = "CRUDProcessor deleting content object."
@@ -119,8 +119,8 @@ namespace PrileTor.ICRUDS.Standard.Processor
     }
     public override List<T>? List(SearchInput searchInput)
     {
-      ((IViewModel<T>)m_CRUDViewModel!).SetProcessingStatus(true);
-      ((IViewModel<T>)m_CRUDViewModel).SetStatus("listing");
+      m_CRUDViewModel!.SetProcessingStatus(true);
+      m_CRUDViewModel.SetStatus("listing");
       ReportMessage(new ActionMessage
       {
         Message = "CRUDProcessor listing content objects."
@@ -129,8 +129,8 @@ namespace PrileTor.ICRUDS.Standard.Processor
     }
     public override object Method(string target)
     {
-      ((IViewModel<T>)m_CRUDViewModel!).SetProcessingStatus(true);
-      ((IViewModel<T>)m_CRUDViewModel).SetStatus("processing");
+      m_CRUDViewModel!.SetProcessingStatus(true);
+      m_CRUDViewModel.SetStatus("processing");
       ReportMessage(new ActionMessage
       {
         Message = string.Format("CRUDProcessor invoking {0} method.", target)
@@ -139,8 +139,8 @@ namespace PrileTor.ICRUDS.Standard.Processor
     }
     public override object MethodObject(object contentObject, string target)
     {
-      ((IViewModel<T>)m_CRUDViewModel!).SetProcessingStatus(true);
-      ((IViewModel<T>)m_CRUDViewModel).SetStatus("processing");
+      m_CRUDViewModel!.SetProcessingStatus(true);
+      m_CRUDViewModel.SetStatus("processing");
       ReportMessage(new ActionMessage
       {
         Message = string.Format("CRUDProcessor invoking {0} method.", target)
@@ -159,13 +159,13 @@ namespace PrileTor.ICRUDS.Standard.Processor
       {
         Message = "CRUDProcessor found content object."
       });
-      ((IViewModel<T>)m_CRUDViewModel!).SetProcessingStatus(false);
+      m_CRUDViewModel!.SetProcessingStatus(false);
       if (ReportedFailure(eventArgs))
       {
         return;
       }
-      ((IViewModel<T>)m_CRUDViewModel).SetStatus("Ok");
-      ((IViewModel<T>)m_CRUDViewModel!).SetObject(contentObject);
+      m_CRUDViewModel.SetStatus("Ok");
+      m_CRUDViewModel!.SetObject(contentObject);
       ReportViewModel(m_CRUDViewModel, eventArgs);
       ReportMessage(new ActionMessage
       {
@@ -177,12 +177,12 @@ namespace PrileTor.ICRUDS.Standard.Processor
     /// </summary>
     private void M_CRUDController_OnObject(object contentObject, MethodEventArgs eventArgs)
     {
-      ((IViewModel<T>)m_CRUDViewModel!).SetProcessingStatus(false);
+      m_CRUDViewModel!.SetProcessingStatus(false);
       if (ReportedFailure(eventArgs))
       {
         return;
       }
-      ((IViewModel<T>)m_CRUDViewModel).SetStatus("Ok");
+      m_CRUDViewModel.SetStatus("Ok");
       ReportObject(contentObject, eventArgs);
       ReportMessage(new ActionMessage
       {
@@ -213,13 +213,13 @@ namespace PrileTor.ICRUDS.Standard.Processor
       {
         Message = "CRUDProcessor found content objects list."
       });
-      ((IViewModel<T>)m_CRUDViewModel!).SetProcessingStatus(false);
+      m_CRUDViewModel!.SetProcessingStatus(false);
       if (ReportedFailure(eventArgs))
       {
         return;
       }
-      ((IViewModel<T>)m_CRUDViewModel).SetStatus("Ok");
-      ((IViewModel<T>)m_CRUDViewModel!).SetObjectsList(new ObservableCollection<T>(contentObjectList));
+      m_CRUDViewModel.SetStatus("Ok");
+      m_CRUDViewModel!.SetObjectsList(new ObservableCollection<T>(contentObjectList));
       ReportViewModel(m_CRUDViewModel, eventArgs);
       ReportMessage(new ActionMessage
       {
@@ -236,9 +236,9 @@ namespace PrileTor.ICRUDS.Standard.Processor
       {
         Message = string.Format("CRUDProcessor (Exception) {0}", exception)
       });
-      ((IViewModel<T>)m_CRUDViewModel!).SetProcessingStatus(false);
-      ((IViewModel<T>)m_CRUDViewModel).SetStatus("Error");
-      ((IViewModel<T>)m_CRUDViewModel).SetException(exception);
+      m_CRUDViewModel!.SetProcessingStatus(false);
+      m_CRUDViewModel.SetStatus("Error");
+      m_CRUDViewModel.SetException(exception);
       ReportViewModel(m_CRUDViewModel, eventArgs);
     }
     #endregion

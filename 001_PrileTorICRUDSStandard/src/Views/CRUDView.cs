@@ -31,7 +31,7 @@ namespace PrileTor.ICRUDS.Standard.Views
         {
             if (processMethods)
             {
-                crudController.OnObject += new CRUDController<T>.ObjectDelegate(CrudController_OnContentObject);
+                crudController.OnObject += new CRUDController<T>.ObjectDelegate(CrudController_OnObject);
             }
         }
 
@@ -40,14 +40,14 @@ namespace PrileTor.ICRUDS.Standard.Views
         {
             if (processMethods)
             {
-                this.m_CRUDController.OnObject += new CRUDController<T>.ObjectDelegate(CrudController_OnContentObject);
+                this.m_CRUDController.OnObject += new CRUDController<T>.ObjectDelegate(CrudController_OnObject);
             }
         }
 
         /// <summary>
         /// Runs on whatever thread raised the controller event.
         /// </summary>
-        private void CrudController_OnContentObject(object contentObject, MethodEventArgs eventArgs)
+        private void CrudController_OnObject(object contentObject, MethodEventArgs eventArgs)
         {
             // for method results, as the controllers report them; a failure carries no MethodInput
             if (!eventArgs.Exception && (eventArgs.MethodType == MethodType.Method || eventArgs.MethodType == MethodType.MethodObject
